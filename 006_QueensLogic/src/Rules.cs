@@ -1,0 +1,20 @@
+using BoardGames;
+
+namespace Queens.Logic
+{
+	public class Rules: GameRulesImpl<Deck, Turn, Logic>
+	{
+		/// <summary>
+		/// Two to four players.
+		/// </summary>
+		public Rules()
+			: base( 2, 4, createLogic )
+		{
+		}
+
+		private static Logic createLogic( GameSettings settings, Round round )
+		{
+			return new Logic( settings, round );
+		}
+	}
+}
