@@ -1,4 +1,3 @@
-using BoardGames.Engine.Cards;
 using System;
 using System.Collections.Generic;
 using System.Linq;

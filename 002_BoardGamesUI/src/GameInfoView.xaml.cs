@@ -1,4 +1,3 @@
-using BoardGames.Engine;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,3 @@
-using Engine;
-using Engine.StateMachine;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -16,7 +14,7 @@ namespace BoardGames.UI
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public abstract partial class GamePage : ContentPage, IEngineState
     {
-        private Engine.Engine engine;
+        private BoardGames.Engine engine;
 
         private HandView[] hands;
         private Label[] lastScore;
@@ -232,7 +230,7 @@ namespace BoardGames.UI
             CurrentHandView?.CardsList?.ClearSelection();
         }
 
-        public virtual void OnStartingGame(Engine.Engine gameEngine)
+        public virtual void OnStartingGame(BoardGames.Engine gameEngine)
         {
             // A page serves one engine only, so this must be called once, with a non-null engine.
             Trace.Assert(engine == null && gameEngine != null);
@@ -418,15 +416,15 @@ namespace BoardGames.UI
 
             switch (engine.Settings.Status)
             {
-                case GameStatus.UserDropped:
+                case GameStatus.Broken:
                     alertMessage = string.Format(StringResources.UserConnectionLost, engine.Settings.FinishUserName);
                     break;
 
-                case GameStatus.UserQuit:
+                case GameStatus.Completed:
                     alertMessage = string.Format(StringResources.UserFinishGame, engine.Settings.FinishUserName);
                     break;
 
-                case GameStatus.UserCancel:
+                case GameStatus.Canceled:
                     alertMessage = string.Format(StringResources.UserCancelGame, engine.Settings.FinishUserName);
                     break;
 

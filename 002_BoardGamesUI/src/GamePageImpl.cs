@@ -1,5 +1,3 @@
-using BoardGames.Logic;
-
 namespace BoardGames.UI
 {
     /// <summary>

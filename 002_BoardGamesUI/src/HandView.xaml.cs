@@ -1,4 +1,3 @@
-using BoardGames.Logic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

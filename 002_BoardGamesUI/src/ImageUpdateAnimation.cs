@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using BoardGames.Engine;
 
 using Xamarin.Forms;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Refit;
 
-using BoardGames.Engine;
 using Xamarin.Forms.Xaml;
 
 namespace BoardGames.UI
@@ -27,7 +26,7 @@ namespace BoardGames.UI
         private int selectedGameID = int.MinValue;
         // TapGestureRecognizer reference to be reused for each GameInfoView 
         private Xamarin.Forms.TapGestureRecognizer gameTapGesture;
-        private GameStatus prevStatus = GameStatus.Over;
+        private GameStatus prevStatus = GameStatus.Completed;
         #endregion
 
         #region game page
@@ -161,7 +160,7 @@ namespace BoardGames.UI
             selectedGameID = gameID;
             // Joins only while the game still looks for players; currentGame() is expected to find
             // the ID here.
-            if (selectedGameID > 0 && currentGame().Status == GameStatus.LookingForPlayers)
+            if (selectedGameID > 0 && currentGame().Status == GameStatus.Waiting)
             { 
                 gamesList.JoinGame(selectedGameID, gameModified);
             }
@@ -217,7 +216,7 @@ namespace BoardGames.UI
             selectedGameID = gamesList.GetGames().First().ID;
             // Resetting to Over keeps isAutoStartGame false until a LookingForPlayers status is
             // seen again.
-            prevStatus = GameStatus.Over;
+            prevStatus = GameStatus.Completed;
             setConnectingUIState(false);
             fillGames();
         }
@@ -235,7 +234,7 @@ namespace BoardGames.UI
             setConnectingUIState(true);
 
             // The UI stays in the connecting state until ListUpdated or ErrorOccured arrives.
-            prevStatus = GameStatus.Over;
+            prevStatus = GameStatus.Completed;
         }
 
         private void GameTapGesture_Tapped(object sender, EventArgs e)
@@ -251,9 +250,9 @@ namespace BoardGames.UI
         private bool isAutoStartGame()
         {
             return
-                prevStatus == GameStatus.LookingForPlayers &&
+                prevStatus == GameStatus.Waiting &&
                 currentGame() != null && 
-                (currentGame().Status == GameStatus.Playing || currentGame().Status == GameStatus.Started);
+                (currentGame().Status == GameStatus.RoundInProgress || currentGame().Status == GameStatus.Starting);
         }
 
         private void NetGamesList_Updated()
@@ -280,7 +279,7 @@ namespace BoardGames.UI
             if (isAutoStartGame())
                 StartBtn_Clicked(this, null);
 
-            prevStatus = currentGame() == null ? GameStatus.Over : currentGame().Status;
+            prevStatus = currentGame() == null ? GameStatus.Completed : currentGame().Status;
         }
 
         private void NetGamesList_ErrorOccured(Exception e)

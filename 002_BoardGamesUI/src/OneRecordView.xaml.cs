@@ -2,8 +2,6 @@ using System;
 using BoardGames.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.Settings;
-using Plugin.Settings.Abstractions;
 
 namespace BoardGames.UI
 {

@@ -48,7 +48,8 @@ namespace BoardGames
 				{
 					TraceExt.WriteLine($"connecting to {url}");
 					server = RestService.For<IBoardGamesServer>(
-						new HttpClient { BaseAddress = new Uri(url), Timeout = TimeSpan.FromSeconds(10) });
+						new HttpClient { BaseAddress = new Uri(url), Timeout = TimeSpan.FromSeconds(10) },
+						new RefitSettings(new NewtonsoftJsonContentSerializer()));
 				}
 				return server;
 			}

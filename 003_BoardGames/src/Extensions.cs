@@ -29,7 +29,7 @@ namespace BoardGames
 			}
 		}
 
-		public static T ParseEnum<T>(string s) where T : Enum
+		public static T ParseEnum<T>(this string s) where T : Enum
 		{
 			return (T)Enum.Parse(typeof(T), s);
 		}

@@ -2,7 +2,7 @@ namespace BoardGames
 {
 	public interface IGameRules
 	{
-		(int, int) PlayersCountRange { get; }
+		(int Min, int Max) PlayersCountRange { get; }
 
 		IDeck GetInitialDeck(int playersCount);
 		ITurn CreateTurn();

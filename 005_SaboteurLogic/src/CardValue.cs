@@ -45,7 +45,7 @@ namespace Saboteur.Logic
 					  : CardSuit.DeadEnd;
 
 			if (Instrument != null)
-				return Instrument.Value.HasFlag(Logic.Instrument.Sabotage)
+				return Instrument.Value.HasFlag(Saboteur.Logic.Instrument.Sabotage)
 					  ? CardSuit.Sabotage
 					  : CardSuit.Repair;
 

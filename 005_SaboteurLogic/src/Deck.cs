@@ -48,7 +48,7 @@ namespace Saboteur.Logic
 			addCards(BoardPath.Left | BoardPath.Top | BoardPath.Bottom | BoardPath.Center, null, 5);
 			addCards(BoardPath.AllPaths, null, 5);
 
-			if (Mode == RulesMode.Origin)
+			if (Mode == RulesMode.Standard)
 			{
 				addCards(Role.Saboteur, 1);
 				// Base rules: one saboteur, plus four diggers with 4 players and three otherwise.

@@ -48,7 +48,7 @@ namespace Saboteur.Logic
                 var cell = board.GetCell(column, row);
                 // A cell with no card counts as open on every side, so the walk can go on through
                 // empty cells.
-                var cellPath = cell?.Path1 ?? BoardPath.AllDirections;
+                var cellPath = cell?.Path1 ?? BoardPath.AllDeadEnds;
                 cellPath |= cell?.Path2 ?? 0;
 
                 if (cellPath.HasFlag(BoardPath.Right))

@@ -463,5 +463,7 @@ namespace Saboteur.Logic
         Dictionary< int, Player> players = new Dictionary< int, Player>();
 
         private int? saboteurSuspect;
+
+        Board board;
     }
 }
