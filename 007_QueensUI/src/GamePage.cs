@@ -70,9 +70,9 @@ namespace Queens.UI
     
             animations.Add(moveAnimation);
     
-            // A queen played onto the table grid (index not negative) takes the queen at that grid
+            // A king played onto the table grid (index not negative) takes the queen at that grid
             // position into the player's hand, so a second move runs grid to hand.
-            if (turn.IsSingleCard && Deck.CardSuits[turn.Card] == CardSuit.Queen && turn.Index >= 0)
+            if (turn.IsSingleCard && Deck.CardSuits[turn.Card] == CardSuit.King && turn.Index >= 0)
             {
                 var queen = Logic.Deck.QueenAt(turn.Index);
     
@@ -89,14 +89,14 @@ namespace Queens.UI
                 if (index >= 0)
                     animations.Add(new FlashingAnimation(MainContent , hand.QueensList.Cards.Children[index] , queen.ToString()));
             }
-            else if (turn.IsSingleCard && Deck.CardSuits[turn.Card] == CardSuit.Horse)
+            else if (turn.IsSingleCard && Deck.CardSuits[turn.Card] == CardSuit.Jester)
             {
                 // The last-turn slot first shows the played card, then flashes to the deck's top
                 // card.
                 animations.Add(new ImageUpdateAnimation(table.LastTurn.Cards , turn.Card.ToString()));
                 animations.Add(new FlashingAnimation(MainContent , table.LastTurn , Logic.Deck.TopCard.ToString()));
             }
-            else if (turn.IsSingleCard && Deck.CardSuits[turn.Card] == CardSuit.ArroganceScroll && turn.Index == -1)
+            else if (turn.IsSingleCard && Deck.CardSuits[turn.Card] == CardSuit.Queen && turn.Index == -1)
             {
                 var userID = turn.HandID >= 0 ? turn.HandID : turn.UserID;
     
@@ -109,20 +109,20 @@ namespace Queens.UI
 
 
         /// <summary>
-        /// Only an arrogance-scroll move starts from somewhere other than the player's selected
+        /// Only a queen move starts from somewhere other than the player's selected
         /// cards.
         /// </summary>
         private VisualElement getAnimationSrc(ITurn _turn)
         {
             var turn = _turn as Turn;
 
-            if (!turn.IsSingleCard || Deck.CardSuits[turn.Card] != CardSuit.ArroganceScroll)
+            if (!turn.IsSingleCard || Deck.CardSuits[turn.Card] != CardSuit.Queen)
                 return HandViewByID(turn.UserID).CardsList.FindSelectedViewForCard(_turn.GetCards().First());
 
             if (turn.Index >= 0 || turn.HandID >= 0)
                 return HandViewByID(turn.UserID).FindQueen(turn.Card);
 
-            // With no index and no target hand, the scroll's queen is taken from the table grid.
+            // With no index and no target hand, the queen is taken from the table grid.
             return table.GetQueenButton(Logic.Deck.FindQueenIndex(turn.Card));
         }
 
@@ -139,13 +139,13 @@ namespace Queens.UI
 
             switch (Deck.CardSuits[turn.Card])
             {
-                case CardSuit.Queen: return turn.Index >= 0 ? table.GetQueenButton(turn.Index) : table.LastTurn  ;
-                case CardSuit.Jester:
-                // With a non-negative index, a jester or dragon lands on that queen in the target
+                case CardSuit.King: return turn.Index >= 0 ? table.GetQueenButton(turn.Index) : table.LastTurn  ;
+                case CardSuit.SleepingPotion:
+                // With a non-negative index, a potion or knight lands on that queen in the target
                 // hand.
-                case CardSuit.Dragon:   return turn.Index >= 0 ? HandViewByID(turn.HandID).GetQueen(turn.Index) : table.LastTurn;
+                case CardSuit.Knight:   return turn.Index >= 0 ? HandViewByID(turn.HandID).GetQueen(turn.Index) : table.LastTurn;
                     
-                case CardSuit.ArroganceScroll:
+                case CardSuit.Queen:
                     if (turn.Index >= 0)   return table.GetQueenButton(turn.Index);
                     if (turn.HandID >= 0)  return HandViewByID(turn.HandID).QueensList.FindNewCardDest();
 
@@ -257,12 +257,12 @@ namespace Queens.UI
 
 
         /// <summary>
-        /// A queen with no grid index is rejected here, before the rules are checked, because it
+        /// A king with no grid index is rejected here, before the rules are checked, because it
         /// has to go through a grid click.
         /// </summary>
         private void tryMakeTurn(Turn turn)
         {
-            if (turn.IsSingleCard && Deck.CardSuits[turn.Card] == CardSuit.Queen && turn.Index < 0)
+            if (turn.IsSingleCard && Deck.CardSuits[turn.Card] == CardSuit.King && turn.Index < 0)
             {
                 showInvalidTurnAlert();
 
@@ -295,7 +295,7 @@ namespace Queens.UI
             {
                 var card = getSingleSelectedCard();
 
-                if (card != 0 && Deck.CardSuits[card] == CardSuit.Queen)
+                if (card != 0 && Deck.CardSuits[card] == CardSuit.King)
                 {
                     tryMakeTurn(new Turn(Logic.CurrentHandID , card , pos , -1));
                 }
@@ -327,9 +327,9 @@ namespace Queens.UI
             }
             else
             {
-                // In every other case only a dragon or jester may target a queen, in any hand,
+                // In every other case only a knight or potion may target a queen, in any hand,
                 // including the player's own.
-                if (card != 0 && (Deck.CardSuits[card] == CardSuit.Dragon || Deck.CardSuits[card] == CardSuit.Jester))
+                if (card != 0 && (Deck.CardSuits[card] == CardSuit.Knight || Deck.CardSuits[card] == CardSuit.SleepingPotion))
                 {
                     tryMakeTurn(new Turn(Logic.CurrentHandID , card , pos , view.ID));
                 }

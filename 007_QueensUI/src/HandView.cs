@@ -12,7 +12,7 @@ namespace Queens.UI
     /// </summary>
     public class HandView : BoardGames.UI.HandView
     {
-        public CardsList QueensList { get; } = new CardsList { Mode = CardsList.SelectionMode.ExclusiveWithEmptyDeselect };
+        public CardsList QueensList { get; } = new CardsList { Mode = CardsList.SelectionMode.Single };
 
 
 

@@ -13,16 +13,16 @@ namespace Queens.UI
     {
         static Images()
         {
-            add(CardValue.Queen1  ,  "1");
-            add(CardValue.Queen2  ,  "2");
-            add(CardValue.Queen3  ,  "3");
-            add(CardValue.Queen4  ,  "4");
-            add(CardValue.Queen5  ,  "5");
-            add(CardValue.Queen6  ,  "6");
-            add(CardValue.Queen7  ,  "7");
-            add(CardValue.Queen8  ,  "8");
-            add(CardValue.Queen9  ,  "9");
-            add(CardValue.Queen10 ,  "10");
+            add(CardValue.V1  ,  "1");
+            add(CardValue.V2  ,  "2");
+            add(CardValue.V3  ,  "3");
+            add(CardValue.V4  ,  "4");
+            add(CardValue.V5  ,  "5");
+            add(CardValue.V6  ,  "6");
+            add(CardValue.V7  ,  "7");
+            add(CardValue.V8  ,  "8");
+            add(CardValue.V9  ,  "9");
+            add(CardValue.V10 ,  "10");
 
             add(CardValue.Jester , "jester");
 
@@ -32,32 +32,32 @@ namespace Queens.UI
 
             add(CardValue.Wand , "wand");
 
-            add(CardValue.KnightBlack , "knight-black");
-            add(CardValue.KnightBlue  , "knight-blue");
-            add(CardValue.KnightRed   , "knight-red");
-            add(CardValue.KnightGreen , "knight-green");
+            add(CardValue.BlackKnight , "knight-black");
+            add(CardValue.BlueKnight  , "knight-blue");
+            add(CardValue.RedKnight   , "knight-red");
+            add(CardValue.GreenKnight , "knight-green");
 
-            add(CardValue.KingCheckMate    , "king-checkmate");
-            add(CardValue.KingChewingGum   , "king-chewinggum");
-            add(CardValue.KingCookies      , "king-cookies");
-            add(CardValue.KingFire         , "king-fire");
-            add(CardValue.KingNightmare    , "king-hat");
-            add(CardValue.KingJigsawPuzzle , "king-puzzle");
-            add(CardValue.KingTieDye       , "king-tiedye");
-            add(CardValue.KingTurtle       , "king-turtle");
+            add(CardValue.Chess    , "king-checkmate");
+            add(CardValue.ChewingGum   , "king-chewinggum");
+            add(CardValue.Cookies      , "king-cookies");
+            add(CardValue.Fire         , "king-fire");
+            add(CardValue.Hat    , "king-hat");
+            add(CardValue.Puzzle , "king-puzzle");
+            add(CardValue.TieDye       , "king-tiedye");
+            add(CardValue.Turtle       , "king-turtle");
 
-            add(CardValue.QueenCake      , "queen-cake");
-            add(CardValue.QueenCat       , "queen-cat");
-            add(CardValue.QueenDog       , "queen-dog");
-            add(CardValue.QueenHeart     , "queen-heart");
-            add(CardValue.QueenLadyBug   , "queen-ladybug");
-            add(CardValue.QueenMoon      , "queen-moon");
-            add(CardValue.QueenPancake   , "queen-pancake");
-            add(CardValue.QueenPeacock   , "queen-peacock");
-            add(CardValue.QueenRainbow   , "queen-rainbow");
-            add(CardValue.QueenRose      , "queen-rose");
-            add(CardValue.QueenStarfish  , "queen-seastar");
-            add(CardValue.QueenSunFlower , "queen-sunflower");
+            add(CardValue.Cake      , "queen-cake");
+            add(CardValue.Cat       , "queen-cat");
+            add(CardValue.Dog       , "queen-dog");
+            add(CardValue.Heart     , "queen-heart");
+            add(CardValue.LadyBug   , "queen-ladybug");
+            add(CardValue.Moon      , "queen-moon");
+            add(CardValue.Pancake   , "queen-pancake");
+            add(CardValue.Peacock   , "queen-peacock");
+            add(CardValue.Rainbow   , "queen-rainbow");
+            add(CardValue.Rose      , "queen-rose");
+            add(CardValue.SeaStar  , "queen-seastar");
+            add(CardValue.Sunflower , "queen-sunflower");
 
 
             // These keys are picked by name elsewhere, so renaming them breaks the lookups.

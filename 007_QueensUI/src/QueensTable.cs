@@ -74,8 +74,8 @@ namespace Queens.UI
 				// Row height leaves room for one card height in the centre row split over four
 				// queen rows, is never taller than a card, and is small enough that a card of that
 				// height fits a third of the width.
-				double heightValue = Math.Min(Images.Height, (Height - Images.Height) / 4);
-				heightValue = Math.Min(heightValue, Images.HeightFromWidth(Width / 3));
+				double heightValue = Math.Min(BoardGames.UI.Images.Height, (Height - BoardGames.UI.Images.Height) / 4);
+				heightValue = Math.Min(heightValue, BoardGames.UI.Images.HeightFromWidth(Width / 3));
 				this.RowDefinitions.Add(new RowDefinition { Height = new GridLength(heightValue, GridUnitType.Absolute) });
 				this.RowDefinitions.Add(new RowDefinition { Height = new GridLength(heightValue, GridUnitType.Absolute) });
 				this.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
@@ -140,7 +140,7 @@ namespace Queens.UI
 		{
 			// The grid is rebuilt only once the control is wider than one card, and only when
 			// there are no children yet or the orientation has flipped.
-			if (Width > Images.Width)
+			if (Width > BoardGames.UI.Images.Width)
 			{
 				if (Children.Count == 0 || isCurrentGridVertical() != verticalGridRequired())
 				{
@@ -155,12 +155,12 @@ namespace Queens.UI
 				// Wide enough for six cards: the four queen columns get exactly one card width
 				// each and the centre takes the rest, e.g. width 600 with cards 80 wide gives the
 				// centre 280.
-				if (Width > Images.Width * 6)
+				if (Width > BoardGames.UI.Images.Width * 6)
 				{
 					this.ColumnDefinitions[0].Width = this.ColumnDefinitions[1].Width =
-						this.ColumnDefinitions[3].Width = this.ColumnDefinitions[4].Width = new GridLength(Images.Width, GridUnitType.Absolute);
+						this.ColumnDefinitions[3].Width = this.ColumnDefinitions[4].Width = new GridLength(BoardGames.UI.Images.Width, GridUnitType.Absolute);
 					this.ColumnDefinitions[2].Width = new GridLength(1.0, GridUnitType.Star);
-					this.LastTurn.WidthRequest = Width - 4 * Images.Width;
+					this.LastTurn.WidthRequest = Width - 4 * BoardGames.UI.Images.Width;
 				}
 				else
 				{
