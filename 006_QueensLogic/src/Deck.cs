@@ -80,11 +80,12 @@ namespace Queens.Logic
 		}
 
 		/// <summary>
-		/// Routes queen values into the table slots so they never enter the draw pile.
+		/// Routes queen values, and the Null of a taken queen's slot, into the table slots so they
+		/// never enter the draw pile.
 		/// </summary>
 		protected override void addCard( CardValue card )
 		{
-			if(CardSuits[card] == CardSuit.Queen)
+			if(card == CardValue.Null || CardSuits[card] == CardSuit.Queen)
 				addQueen( card );
 			else
 				base.addCard( card );
