@@ -1,23 +1,16 @@
-// SKELETON (to be replaced by the Tic-Tac-Toe work): exists so that App compiles.
-using System;
 using BoardGames;
 
 namespace TicTacToe.Logic
 {
-	public class Logic
+	public class Rules : GameRulesImpl<Deck<Mark>, Turn, Logic>
 	{
-		public enum Mode { Naughts, Crosses }
-	}
-
-	public class Rules : IGameRules
-	{
+		/// <summary>
+		/// Two players. The deck stays empty: the marks come from the mode and the seat order.
+		/// </summary>
 		public Rules(Logic.Mode mode)
+			: base(2/*minPlayersSupported*/, 2/*maxPlayersSupported*/,
+			(settings, round) => new Logic(settings, round, mode))
 		{
 		}
-
-		public (int Min, int Max) PlayersCountRange => (2, 2);
-		public IDeck GetInitialDeck(int playersCount) => throw new NotImplementedException();
-		public ITurn CreateTurn() => throw new NotImplementedException();
-		public IRoundLogic CreateRoundLogic(GameSettings settings, Round round) => throw new NotImplementedException();
 	}
 }
