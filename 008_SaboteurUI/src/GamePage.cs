@@ -4,7 +4,6 @@ using System.Linq;
 using Xamarin.Forms;
 using Saboteur.Logic;
 using BoardGames;
-using BoardGames.GameSettings;
 using BoardGames.UI;
 
 namespace Saboteur.UI
@@ -162,8 +161,8 @@ namespace Saboteur.UI
 			MovingAnimation va = new MovingAnimation(MainContent, handView.CardsList, srcView, dstView, getAnimationCards(turn));
 			animations.Add(va);
 			// Row -1 marks a turn not aimed at a board cell, so the extra flash only runs for a
-			// repair played on the board by the human.
-			if (turn.Card.Action == BoardAction.Repair && turn.UserID == HumanPlayerID && turn.Row != -1)
+			// map played on the board by the human.
+			if (turn.Card.Action == BoardAction.Map && turn.UserID == HumanPlayerID && turn.Row != -1)
 			{
 				CardValue cardOnBoard = Logic.GetBoardCard(turn.Column, turn.Row);
 				FlashingAnimation animation = new FlashingAnimation(MainContent, table.FindCell(turn.Column, turn.Row), cardOnBoard.ToString());
@@ -219,7 +218,7 @@ namespace Saboteur.UI
 			{
 				showInvalidTurnAlert();
 			}
-			else if (card.GetCardSuit() == CardSuit.Map)
+			else if (card.GetCardSuit() == CardSuit.Repair)
 			{
 				MakeTurn(new Turn(Logic.CurrentHandID, card, Logic.CurrentHandID));
 			}
@@ -259,9 +258,9 @@ namespace Saboteur.UI
 			}
 			// второй клик на выбранной ячейке
 			stopFlashing();
-			// Any instrument missing from AllRight blocks every board card, before the turn is
+			// Any instrument missing from All blocks every board card, before the turn is
 			// built or checked.
-			if (Logic.GetInstrumentsById(Logic.CurrentHandID) != Instrument.AllRight)
+			if (Logic.GetInstrumentsById(Logic.CurrentHandID) != Instrument.All)
 			{
 				showInfo(StringResources.BrokenInstrument);
 				return;
@@ -285,9 +284,9 @@ namespace Saboteur.UI
 			}
 
 			CardValue card = getSingleSelectedCard();
-			// Only map and Hp cards can be played on a hand; any other card just cancels the cell
+			// Only repair and sabotage cards can be played on a hand; any other card just cancels the cell
 			// preview.
-			if (card == null || (card.GetCardSuit() != CardSuit.Map && card.GetCardSuit() != CardSuit.Hp))
+			if (card == null || (card.GetCardSuit() != CardSuit.Repair && card.GetCardSuit() != CardSuit.Sabotage))
 			{
 				stopFlashing();
 				return;

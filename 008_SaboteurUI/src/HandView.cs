@@ -36,7 +36,7 @@ namespace Saboteur.UI
 			imagesStack.Spacing = 1;
 			CaptionStack.Children.Add(imagesStack);
 
-			CardsList.Mode = CardsList.SelectionMode.SelectSingle;
+			CardsList.Mode = CardsList.SelectionMode.Single;
 			CardsList.CardClicked += (object sender, int index) => { setRotation(); };
 		}
 
@@ -51,8 +51,8 @@ namespace Saboteur.UI
 		public void SetInstruments(Instrument instruments)
 		{
 			setInstrumentImage(LampImg, instruments, Instrument.Lamp);
-			setInstrumentImage(TruckImg, instruments, Instrument.Cart);
-			setInstrumentImage(PikeImg, instruments, Instrument.Tool);
+			setInstrumentImage(TruckImg, instruments, Instrument.Truck);
+			setInstrumentImage(PikeImg, instruments, Instrument.Pike);
 		}
 
 		/// <summary>
@@ -64,7 +64,7 @@ namespace Saboteur.UI
 			Instrument equipFlag = flag;
 			if (!instruments.HasFlag(flag))
 			{
-				equipFlag |= Instrument.Broken;
+				equipFlag |= Instrument.Sabotage;
 			}
 			img.Source = Images.GetResource(new CardValue(equipFlag));
 		}

@@ -17,118 +17,120 @@ namespace Saboteur.UI
         static Images()
         {
             //instruments
-            add(Instrument.BrokenLamp, "broken-lamp");
-            add(Instrument.BrokenPickAxe, "broken-pike");
-            add(Instrument.BrokenLorryCart, "broken-truck");
-            add(Instrument.LampWorking, "lamp");
-            add(Instrument.PickAxeWorking, "pike");
-            add(Instrument.LorryCartWorking, "truck");
-            add(Instrument.PickAxeLampWorking, "pike-lamp");
-            add(Instrument.PickAxeLorryCartWorking, "pike-truck");
-            add(Instrument.LampLorryCartWorking, "truck-lamp");
+            add(Instrument.Lamp | Instrument.Sabotage, "broken-lamp");
+            add(Instrument.Pike | Instrument.Sabotage, "broken-pike");
+            add(Instrument.Truck | Instrument.Sabotage, "broken-truck");
+            add(Instrument.Lamp, "lamp");
+            add(Instrument.Pike, "pike");
+            add(Instrument.Truck, "truck");
+            add(Instrument.Lamp | Instrument.Pike, "pike-lamp");
+            add(Instrument.Pike | Instrument.Truck, "pike-truck");
+            add(Instrument.Lamp | Instrument.Truck, "truck-lamp");
 
             //actions
-            add(BoardAction.Destroy, "rockfall");
+            add(BoardAction.Rockfall, "rockfall");
             add(BoardAction.Map, "map");
 
             //paths
-            add(BoardPath.LTRB, null, "end-ltrb");
+            add(BoardPath.AllDeadEnds, null, "end-ltrb");
 
-            add(BoardPath.L, null, "end-l");
-            add(BoardPath.L, BoardPathItem.Gem, "end-l-gem");
-            add(BoardPath.L, BoardPathItem.Stairs, "end-l-stairs");
+            add(BoardPath.Left, null, "end-l");
+            add(BoardPath.Left, BoardPathItem.Gem, "end-l-gem");
+            add(BoardPath.Left, BoardPathItem.Stairway, "end-l-stairs");
 
-            add(BoardPath.R, null, "end-r");
-            add(BoardPath.R, BoardPathItem.Gem, "end-r-gem");
-            add(BoardPath.R, BoardPathItem.Stairs, "end-r-stairs");
+            add(BoardPath.Right, null, "end-r");
+            add(BoardPath.Right, BoardPathItem.Gem, "end-r-gem");
+            add(BoardPath.Right, BoardPathItem.Stairway, "end-r-stairs");
 
-            add(BoardPath.T, null, "end-t");
-            add(BoardPath.T, BoardPathItem.Gem, "end-t-gem");
-            add(BoardPath.T, BoardPathItem.Stairs, "end-t-stairs");
+            add(BoardPath.Top, null, "end-t");
+            add(BoardPath.Top, BoardPathItem.Gem, "end-t-gem");
+            add(BoardPath.Top, BoardPathItem.Stairway, "end-t-stairs");
 
-            add(BoardPath.B, null, "end-b");
-            add(BoardPath.B, BoardPathItem.Gem, "end-b-gem");
-            add(BoardPath.B, BoardPathItem.Stairs, "end-b-stairs");
+            add(BoardPath.Bottom, null, "end-b");
+            add(BoardPath.Bottom, BoardPathItem.Gem, "end-b-gem");
+            add(BoardPath.Bottom, BoardPathItem.Stairway, "end-b-stairs");
 
-            add(BoardPath.LR, null, "end-lr");
-            add(BoardPath.TB, null, "end-tb");
+            add(BoardPath.Left | BoardPath.Right, null, "end-lr");
+            add(BoardPath.Top | BoardPath.Bottom, null, "end-tb");
 
-            add(BoardPath.LB, null, "end-lb");
-            add(BoardPath.TR, null, "end-tr");
-            add(BoardPath.LT, null, "end-lt");
-            add(BoardPath.RB, null, "end-rb");
+            add(BoardPath.Left | BoardPath.Bottom, null, "end-lb");
+            add(BoardPath.Top | BoardPath.Right, null, "end-tr");
+            add(BoardPath.Left | BoardPath.Top, null, "end-lt");
+            add(BoardPath.Right | BoardPath.Bottom, null, "end-rb");
 
-            add(BoardPath.LTR, null, "end-ltr");
-            add(BoardPath.LRB, null, "end-lrb");
-            add(BoardPath.LTB, null, "end-ltb");
-            add(BoardPath.TRB, null, "end-trb");
+            add(BoardPath.Left | BoardPath.Top | BoardPath.Right, null, "end-ltr");
+            add(BoardPath.Left | BoardPath.Right | BoardPath.Bottom, null, "end-lrb");
+            add(BoardPath.Left | BoardPath.Top | BoardPath.Bottom, null, "end-ltb");
+            add(BoardPath.Top | BoardPath.Right | BoardPath.Bottom, null, "end-trb");
 
             // Adding Center selects the path- images. The same directions without Center map to
             // the end- images.
-            add(BoardPath.Center | BoardPath.LTRB, null, "path-ltrb");
-            add(BoardPath.Center | BoardPath.LTRB, BoardPathItem.Gem, "path-ltrb-gem");
+            add(BoardPath.Center | BoardPath.AllDeadEnds, null, "path-ltrb");
+            add(BoardPath.Center | BoardPath.AllDeadEnds, BoardPathItem.Gem, "path-ltrb-gem");
 
-            add(BoardPath.Center | BoardPath.LR, null, "path-lr");
-            add(BoardPath.Center | BoardPath.LR, BoardPathItem.DoorBlue, "path-lr-door-blue");
-            add(BoardPath.Center | BoardPath.LR, BoardPathItem.DoorGreen, "path-lr-door-green");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right, null, "path-lr");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right, BoardPathItem.BlueDoor, "path-lr-door-blue");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right, BoardPathItem.GreenDoor, "path-lr-door-green");
 
             // A two-halves card with no item is registered under both (Center|LR, Center|TB) and
             // (Center|TB, Center|LR).
-            add(BoardPath.Center | BoardPath.LR, null, BoardPath.Center | BoardPath.TB, "path-lr-tb");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right, null, BoardPath.Center | BoardPath.Top | BoardPath.Bottom, "path-lr-tb");
             // An item stops the swap, so only this exact order (Center|LR, Gem, B) has an image.
-            add(BoardPath.Center | BoardPath.LR, BoardPathItem.Gem, BoardPath.B, "path-lr-gem-end-b");
-            add(BoardPath.Center | BoardPath.LR, BoardPathItem.Gem, BoardPath.T, "path-lr-gem-end-t");
-            add(BoardPath.Center | BoardPath.LR, null, BoardPath.TB, "path-lr-end-tb");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right, BoardPathItem.Gem, BoardPath.Bottom, "path-lr-gem-end-b");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right, BoardPathItem.Gem, BoardPath.Top, "path-lr-gem-end-t");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right, null, BoardPath.Top | BoardPath.Bottom, "path-lr-end-tb");
 
-            add(BoardPath.Center | BoardPath.TB, null, "path-tb");
-            add(BoardPath.Center | BoardPath.TB, null, BoardPath.L, "path-tb-end-l");
-            add(BoardPath.Center | BoardPath.TB, null, BoardPath.R, "path-tb-end-r");
-            add(BoardPath.Center | BoardPath.TB, null, BoardPath.LR, "path-tb-end-lr");
-            add(BoardPath.Center | BoardPath.TB, BoardPathItem.DoorBlue, "path-tb-door-blue");
-            add(BoardPath.Center | BoardPath.TB, BoardPathItem.DoorGreen, "path-tb-door-green");
-            add(BoardPath.Center | BoardPath.TB, BoardPathItem.DoorGreen, BoardPath.R, "path-tb-door-green-end-r");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Bottom, null, "path-tb");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Bottom, null, BoardPath.Left, "path-tb-end-l");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Bottom, null, BoardPath.Right, "path-tb-end-r");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Bottom, null, BoardPath.Left | BoardPath.Right, "path-tb-end-lr");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Bottom, BoardPathItem.BlueDoor, "path-tb-door-blue");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Bottom, BoardPathItem.GreenDoor, "path-tb-door-green");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Bottom, BoardPathItem.GreenDoor, BoardPath.Right, "path-tb-door-green-end-r");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Bottom, BoardPathItem.GreenDoor, BoardPath.Left, "path-tb-door-green-end-l");
 
-            add(BoardPath.Center | BoardPath.LB, null, "path-lb");
-            add(BoardPath.Center | BoardPath.LB, null, BoardPath.T, "path-lb-end-t");
-            add(BoardPath.Center | BoardPath.LB, BoardPathItem.DoorBlue, "path-lb-door-blue");
-            add(BoardPath.Center | BoardPath.LB, BoardPathItem.Stairs, "path-lb-stairs");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Bottom, null, "path-lb");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Bottom, null, BoardPath.Top, "path-lb-end-t");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Bottom, BoardPathItem.BlueDoor, "path-lb-door-blue");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Bottom, BoardPathItem.Stairway, "path-lb-stairs");
 
-            add(BoardPath.Center | BoardPath.TR, null, "path-tr");
-            add(BoardPath.Center | BoardPath.TR, null, BoardPath.B, "path-tr-end-b");
-            add(BoardPath.Center | BoardPath.TR, BoardPathItem.DoorBlue, "path-tr-door-blue");
-            add(BoardPath.Center | BoardPath.TR, BoardPathItem.Stairs, "path-tr-stairs");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Right, null, "path-tr");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Right, null, BoardPath.Bottom, "path-tr-end-b");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Right, BoardPathItem.BlueDoor, "path-tr-door-blue");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Right, BoardPathItem.Stairway, "path-tr-stairs");
 
-            add(BoardPath.Center | BoardPath.LT, null, "path-lt");
-            add(BoardPath.Center | BoardPath.LT, BoardPathItem.Stairs, "path-lt-stairs");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top, null, "path-lt");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top, BoardPathItem.Stairway, "path-lt-stairs");
 
-            add(BoardPath.Center | BoardPath.LT, null, BoardPath.Center | BoardPath.RB, "path-lt-rb");
-            add(BoardPath.Center | BoardPath.LB, null, BoardPath.Center | BoardPath.TR, "path-lb-tr");
-            add(BoardPath.Center | BoardPath.LT, null, BoardPath.B, "path-lt-end-b");
-            add(BoardPath.Center | BoardPath.LT, BoardPathItem.DoorGreen, "path-lt-door-green");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top, null, BoardPath.Center | BoardPath.Right | BoardPath.Bottom, "path-lt-rb");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Bottom, null, BoardPath.Center | BoardPath.Top | BoardPath.Right, "path-lb-tr");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top, null, BoardPath.Bottom, "path-lt-end-b");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top, BoardPathItem.GreenDoor, "path-lt-door-green");
 
-            add(BoardPath.Center | BoardPath.RB, null, "path-rb");
-            add(BoardPath.Center | BoardPath.RB, null, BoardPath.T, "path-rb-end-t");
-            add(BoardPath.Center | BoardPath.RB, BoardPathItem.DoorGreen, "path-rb-door-green");
+            add(BoardPath.Center | BoardPath.Right | BoardPath.Bottom, null, "path-rb");
+            add(BoardPath.Center | BoardPath.Right | BoardPath.Bottom, null, BoardPath.Top, "path-rb-end-t");
+            add(BoardPath.Center | BoardPath.Right | BoardPath.Bottom, BoardPathItem.GreenDoor, "path-rb-door-green");
+            add(BoardPath.Center | BoardPath.Right | BoardPath.Bottom, BoardPathItem.Stairway, "path-rb-stairs");
 
-            add(BoardPath.Center | BoardPath.LTR, null, "path-ltr");
-            add(BoardPath.Center | BoardPath.LTR, BoardPathItem.Gem, "path-ltr-gem");
-            add(BoardPath.Center | BoardPath.LTR, BoardPathItem.Gem, BoardPath.B, "path-ltr-gem-end-b");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top | BoardPath.Right, null, "path-ltr");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top | BoardPath.Right, BoardPathItem.Gem, "path-ltr-gem");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top | BoardPath.Right, BoardPathItem.Gem, BoardPath.Bottom, "path-ltr-gem-end-b");
 
-            add(BoardPath.Center | BoardPath.LRB, null, "path-lrb");
-            add(BoardPath.Center | BoardPath.LRB, BoardPathItem.Gem, "path-lrb-gem");
-            add(BoardPath.Center | BoardPath.LRB, BoardPathItem.Gem, BoardPath.T, "path-lrb-gem-end-t");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right | BoardPath.Bottom, null, "path-lrb");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right | BoardPath.Bottom, BoardPathItem.Gem, "path-lrb-gem");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Right | BoardPath.Bottom, BoardPathItem.Gem, BoardPath.Top, "path-lrb-gem-end-t");
 
-            add(BoardPath.Center | BoardPath.LTB, null, "path-ltb");
-            add(BoardPath.Center | BoardPath.LTB, BoardPathItem.Gem, "path-ltb-gem");
-            add(BoardPath.Center | BoardPath.LTB, BoardPathItem.Gem, BoardPath.R, "path-ltb-gem-end-r");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top | BoardPath.Bottom, null, "path-ltb");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top | BoardPath.Bottom, BoardPathItem.Gem, "path-ltb-gem");
+            add(BoardPath.Center | BoardPath.Left | BoardPath.Top | BoardPath.Bottom, BoardPathItem.Gem, BoardPath.Right, "path-ltb-gem-end-r");
 
-            add(BoardPath.Center | BoardPath.TRB, null, "path-trb");
-            add(BoardPath.Center | BoardPath.TRB, BoardPathItem.Gem, "path-trb-gem");
-            add(BoardPath.Center | BoardPath.TRB, BoardPathItem.Gem, BoardPath.L, "path-trb-gem-end-l");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Right | BoardPath.Bottom, null, "path-trb");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Right | BoardPath.Bottom, BoardPathItem.Gem, "path-trb-gem");
+            add(BoardPath.Center | BoardPath.Top | BoardPath.Right | BoardPath.Bottom, BoardPathItem.Gem, BoardPath.Left, "path-trb-gem-end-l");
 
-            // Both finish faces share BoardPath.Empty and differ only by item.
-            add(BoardPath.Empty, BoardPathItem.Empty, "finish-empty");
-            add(BoardPath.Empty, BoardPathItem.Gold, "finish-gold");
+            // Both finish faces share BoardPath.NoPath and differ only by item.
+            add(BoardPath.NoPath, BoardPathItem.Rocks, "finish-empty");
+            add(BoardPath.NoPath, BoardPathItem.Gold, "finish-gold");
 
             //cards
             add(CardValue.Enter, "enter");
@@ -136,9 +138,9 @@ namespace Saboteur.UI
             add(Role.Saboteur, "saboteur");
             // The green and blue door images go to the first and second door-digger roles
             // respectively.
-            add(Role.FirstDiggerWithDoor, "digger-green");
-            add(Role.SecondDiggerWithDoor, "digger-blue");
-            add(Role.BossDigger, "digger-boss");
+            add(Role.GreenDigger, "digger-green");
+            add(Role.BlueDigger, "digger-blue");
+            add(Role.Boss, "digger-boss");
             add(Role.Trader, "trader");
             add(Role.Geologist, "geologist");
             add("back-tools");
