@@ -437,7 +437,7 @@ namespace Saboteur.Logic
             foreach (var targetUserId in targetUserIds)
             {
                 // A target is offered only if it still has the tool this card breaks.
-                if (PlayerInstruments(targetUserId).HasFlag( card.Instrument.Value))
+                if (PlayerInstruments(targetUserId).HasFlag( card.Instrument.Value & ~Instrument.Sabotage))
                     result.Add(new Turn(userId, card, targetUserId));
             }
         }
