@@ -105,11 +105,13 @@ namespace BoardGames.Server
 				var game = findGame(info.ID)?.Settings;
 				if (game == null)
 					return null;
-				// A finished game stays as its first finisher left it.
-				if (!game.IsFinished())
+				// Only a player changes the game (a watcher, sent without UserID, leaving does not
+				// cancel it), and a finished game stays as its first finisher left it.
+				var player = string.IsNullOrEmpty(query["UserID"]) ? null : game.PlayerWithId(arg(query, "UserID"));
+				if (player != null && !game.IsFinished())
 				{
 					game.Status = info.Status;
-					game.FinishUserName = string.IsNullOrEmpty(query["UserID"]) ? null : game.PlayerWithId(arg(query, "UserID"))?.Name;
+					game.FinishUserName = player.Name;
 				}
 				return Ok;
 			});

@@ -172,6 +172,8 @@ namespace BoardGames.Tests
 			foreach (var player in annEngine.Players)
 				Assert.Equal(score.TotalScore(player.ID), bobDevice.Engine.Score.TotalScore(player.ID));
 
+			// A watcher leaving (sent without UserID) does not cancel the game; Ann finishing it does.
+			annEngine.Client.Execute(server => server.SetGameInfo(null, new GameSettings(game.ID) { Status = GameStatus.Canceled }));
 			annEngine.Finish();
 			var finished = wait(() => annEngine.Client.Execute(server => server.GetGameInfo(game.ID)), item => item.IsFinished());
 			Assert.Equal((GameStatus.Completed, "Ann"), (finished.Status, finished.FinishUserName));
