@@ -73,7 +73,7 @@ namespace BoardGames.App
 
             SaboteurImages.Start();
             GamePageFactory.Instance.Register("saboteur", typeof(SaboteurUI.GamePage));
-            RulesFactory.Register("saboteur", new SaboteurLogic.Rules(SaboteurLogic.RulesMode.Classic));
+            RulesFactory.Register("saboteur", new SaboteurLogic.Rules(SaboteurLogic.RulesMode.Standard));
 
             GamePageFactory.Instance.Register("saboteur_deluxe", typeof(SaboteurUI.GamePage));
             RulesFactory.Register("saboteur_deluxe", new SaboteurLogic.Rules(SaboteurLogic.RulesMode.Deluxe));
