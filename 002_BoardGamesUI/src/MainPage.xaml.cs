@@ -59,6 +59,7 @@ namespace BoardGames.UI
 
             loadAppSettings();
             updatePlayerName();
+            DebugStack.IsVisible = appSettings.DebugEnabled;
         }
 
         private void loadAppSettings()
@@ -67,6 +68,9 @@ namespace BoardGames.UI
             appSettings.PlayerName = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("player_name", "Player");
             appSettings.PlayersCount = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("players_count", 2);
             appSettings.ConnectionAddress = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("net_address", "https://cards-server.example");
+            appSettings.AutoPlay = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("auto_play", false);
+            appSettings.AllowAnyCardPlay = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("allow_any_card", false);
+            appSettings.DebugEnabled = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("debug", false);
             // Each AI name keeps its built-in value as the default, so unsaved slots stay
             // unchanged.
             for (int i = 0; i < appSettings.AIPlayerNames.Length; i++)
@@ -79,7 +83,9 @@ namespace BoardGames.UI
         {
             Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("game_name", appSettings.GameName);
             Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("player_name", appSettings.PlayerName);
-            Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("auto_play", appSettings.PlayerName);
+            Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("auto_play", appSettings.AutoPlay);
+            Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("allow_any_card", appSettings.AllowAnyCardPlay);
+            Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("debug", appSettings.DebugEnabled);
             Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("players_count", appSettings.PlayersCount);
             Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("net_address", appSettings.ConnectionAddress);
             for (int i = 0; i < appSettings.AIPlayerNames.Length; i++)

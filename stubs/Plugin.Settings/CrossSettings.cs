@@ -11,9 +11,20 @@ namespace Plugin.Settings
 	public static class CrossSettings
 	{
 		static Settings current;
+		static string currentPath;
 
-		public static Settings Current => current ??= new Settings(Environment.GetEnvironmentVariable("BOARDGAMES_SETTINGS") ??
-			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BoardGames", "settings.json"));
+		// Read again when $BOARDGAMES_SETTINGS names another file (tests use a fresh file each).
+		public static Settings Current
+		{
+			get
+			{
+				var path = Environment.GetEnvironmentVariable("BOARDGAMES_SETTINGS") ??
+					Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BoardGames", "settings.json");
+				if (current == null || currentPath != path)
+					current = new Settings(currentPath = path);
+				return current;
+			}
+		}
 	}
 
 	public class Settings
@@ -48,5 +59,10 @@ namespace Plugin.Settings
 		}
 
 		public bool AddOrUpdateValue(string key, int value) => AddOrUpdateValue(key, value.ToString());
+
+		public bool GetValueOrDefault(string key, bool defaultValue) =>
+			bool.TryParse(GetValueOrDefault(key, (string)null), out var value) ? value : defaultValue;
+
+		public bool AddOrUpdateValue(string key, bool value) => AddOrUpdateValue(key, value.ToString());
 	}
 }
