@@ -42,7 +42,7 @@ namespace TextDevice
 			DependencyService.Register<ISystemResourcesProvider, SystemResources>();
 			DependencyService.Register<IDeserializer, PropertiesStore>();
 			Ticker.SetDefault(new LoopTicker(Loop));
-			Loop.Idle += () => refresh(false);
+			Loop.Idle += () => Refresh(false);
 		}
 
 		/// <summary>Runs the phone on the calling thread, taking commands from input, until quit.</summary>
@@ -152,7 +152,7 @@ namespace TextDevice
 			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => alerts.Add(args));
 			// As on a phone, the main page shows before the app's OnStart runs.
 			showPages();
-			refresh(false);
+			Refresh(false);
 			Loop.Post(() =>
 			{
 				App.SendStart();
@@ -229,7 +229,7 @@ namespace TextDevice
 		}
 
 		/// <summary>Prints the screen if it changed since last printed (or always).</summary>
-		internal void refresh(bool always)
+		internal void Refresh(bool always)
 		{
 			var top = TopPage;
 			if (top == null)

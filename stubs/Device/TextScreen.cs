@@ -149,7 +149,7 @@ namespace TextDevice
 					phone.Quit();
 					return null;
 				case "show":
-					phone.refresh(true);
+					phone.Refresh(true);
 					return null;
 				case "back":
 					if (app.MainPage.Navigation.ModalStack.Count > 0)
