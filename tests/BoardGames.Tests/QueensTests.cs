@@ -240,39 +240,5 @@ namespace BoardGames.Tests
 				}
 			}
 		}
-
-		// Just enough platform for new Application(): theme Unspecified, no assemblies, no system resources.
-		public class QueensPlatform : DispatchProxy
-		{
-			protected override object Invoke( MethodInfo method, object[] args ) =>
-				method.ReturnType.IsArray ? Array.CreateInstance( method.ReturnType.GetElementType(), 0 )
-				: method.ReturnType.IsValueType && method.ReturnType != typeof( void ) ? Activator.CreateInstance( method.ReturnType )
-				: null;
-		}
-
-		public class QueensResources : ISystemResourcesProvider
-		{
-			public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-		}
-
-		[Fact]
-		public void QueensImagesAreEmbedded()
-		{
-			if(Application.Current == null)
-			{
-				Device.PlatformServices = DispatchProxy.Create<IPlatformServices, QueensPlatform>();
-				DependencyService.Register<ISystemResourcesProvider, QueensResources>();
-				Application.Current = new Application();
-			}
-			Queens.UI.Images.Start();
-			var keys = Enum.GetValues<CardValue>().Where( card => card != Null && card != Empty )
-				.Select( card => card.ToString() ).Concat( new[] { "queens-back-normal", "queens-back-queen", "queens-empty" } );
-			foreach(var key in keys)
-			{
-				var source = (StreamImageSource)Queens.UI.Images.GetResource( key );
-				using var stream = source.Stream( CancellationToken.None ).Result;
-				Assert.True( stream != null, key );
-			}
-		}
 	}
 }

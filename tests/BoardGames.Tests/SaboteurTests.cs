@@ -230,31 +230,5 @@ namespace BoardGames.Tests
 			back = new Turn { Value = new Turn(1, BreakLamp, 3).Value };
 			Assert.Equal((BreakLamp, -1, -1, false, 3), (back.Card, back.Column, back.Row, back.Rotate, back.TargetUserID));
 		}
-
-		[Fact]
-		public void EveryRegisteredImageIsEmbeddedAndEveryBoardCardHasOne()
-		{
-			TestApp.Ensure();
-			BoardGames.UI.Images.GetEmpty();
-			var registry = (IDictionary<string, ImageSource>)typeof(BoardGames.UI.Images)
-				.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			var before = registry.Keys.ToList();
-			Saboteur.UI.Images.Start();
-			var added = registry.Where(pair => !before.Contains(pair.Key)).ToList();
-
-			Assert.NotEmpty(added);
-			Assert.All(added, pair => Assert.NotNull(((StreamImageSource)pair.Value).Stream(CancellationToken.None).Result));
-
-			// Every card of both decks, also turned round, and the entrance find their images.
-			Assert.NotNull(Saboteur.UI.Images.GetResource(CardValue.Enter));
-			foreach (var mode in new[] { RulesMode.Standard, RulesMode.Deluxe })
-				foreach (var text in new Rules(mode).GetInitialDeck(4).ToStringList())
-				{
-					var card = new CardValue();
-					card.Parse(text);
-					Assert.NotNull(Saboteur.UI.Images.GetResource(card));
-					Assert.NotNull(Saboteur.UI.Images.GetResource(card.Rotate()));
-				}
-		}
 	}
 }

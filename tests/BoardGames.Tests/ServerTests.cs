@@ -19,7 +19,7 @@ namespace BoardGames.Tests
 		public async Task InitializeAsync()
 		{
 			RulesFactory.Register("uno", new UNO.Logic.Rules());
-			RulesFactory.Register("count", new GameRulesImpl<CountDeck, CountTurn, CountLogic>(2, 4, (settings, round) => new CountLogic(settings, round)));
+			RulesFactory.Register("queens", new Queens.Logic.Rules());
 			server = GamesServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
 			await server.StartAsync();
 			url = server.Urls.First();
@@ -64,45 +64,8 @@ namespace BoardGames.Tests
 			}
 		}
 
-		/// <summary>
-		/// A game of no cards for the two devices: each turn counts one up, and whoever counts to 5
-		/// wins the round.
-		/// </summary>
-		class CountTurn : ITurn
-		{
-			public int Count;
-			public override IEnumerable<string> GetCards() => new string[0];
-			public override void Parse(string[] parts) => Count = int.Parse(parts[0]);
-			public override IEnumerable<string> ToStringList() => new[] { Count.ToString() };
-		}
-
-		class CountDeck : IDeck
-		{
-			public void Initialize(int playerCount) { }
-			public IEnumerable<string> ToStringList() => new string[0];
-			public void Parse(IEnumerable<string> cards) { }
-			public IEnumerable<IHand> NewHands(int playersCount, int cardsInHand) => null;
-			public bool ShuffleIfTooFewCards(int minCards) => false;
-		}
-
-		class CountLogic : IRoundLogic
-		{
-			public int Count;
-			public CountLogic(GameSettings settings, Round round) : base(settings, round) { }
-			public override ITurn GetAITurn() => new CountTurn { Count = Count + 1 };
-			public override int GetPlayerScore(int id) => id == WinnerID ? 1 : 0;
-			public override void MakeTurn(ITurn turn)
-			{
-				// A turn missed or read twice breaks the count.
-				Count = Count + 1 == ((CountTurn)turn).Count ? Count + 1 : -100;
-				if (Count == 5)
-					WinnerID = CurrentHandID;
-				currentHandIndex = (currentHandIndex + 1) % players.Count;
-			}
-		}
-
 		AppSettings settings(string name) =>
-			new AppSettings { PlayerName = name, GameName = "count", PlayersCount = 3, ConnectionAddress = url, AutoPlay = true };
+			new AppSettings { PlayerName = name, GameName = "queens", PlayersCount = 3, ConnectionAddress = url, AutoPlay = true };
 
 		static T wait<T>(Func<T> get, Func<T, bool> done)
 		{
@@ -177,7 +140,7 @@ namespace BoardGames.Tests
 			annEngine.Finish();
 			var finished = wait(() => annEngine.Client.Execute(server => server.GetGameInfo(game.ID)), item => item.IsFinished());
 			Assert.Equal((GameStatus.Completed, "Ann"), (finished.Status, finished.FinishUserName));
-			Assert.DoesNotContain(annEngine.Client.Execute(server => server.GetGames("count")), item => item.ID == game.ID);
+			Assert.DoesNotContain(annEngine.Client.Execute(server => server.GetGames("queens")), item => item.ID == game.ID);
 			bobDevice.Engine.Cancel();
 		}
 

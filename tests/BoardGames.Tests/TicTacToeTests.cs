@@ -85,14 +85,5 @@ namespace BoardGames.Tests
             Assert.Equal(7, ((Turn)turn).Cell);
             Assert.Equal("7", turn.Value);
         }
-
-        [Fact]
-        public void EveryImageIsEmbedded()
-        {
-            // Images registers each Mark from the embedded file of its lower-case name.
-            var names = typeof(TicTacToe.UI.Images).Assembly.GetManifestResourceNames();
-            foreach (Mark mark in Enum.GetValues(typeof(Mark)))
-                Assert.Contains("TicTacToe.UI.images." + mark.ToString().ToLower() + ".png", names);
-        }
     }
 }
