@@ -1,18 +1,20 @@
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
+using BoardGames.UI;
 using TicTacToe.Logic;
 
 namespace TicTacToe.UI
 {
     /// <summary>
-    /// The 3×3 board: one button per cell, numbered row by row from 0 to 8 as in the logic.
+    /// The 3×3 board: one card view per cell, showing the mark it holds, numbered row by row from
+    /// 0 to 8 as in the logic.
     /// </summary>
     public class TicTacToeTable : Grid
     {
         public event EventHandler<int> CellClicked;
 
-        private List<ImageButton> cells = new List<ImageButton>();
+        private List<CardView> cells = new List<CardView>();
 
         /// <summary>
         /// Cells are square, one card height wide, so the page must have set the item size first.
@@ -24,9 +26,8 @@ namespace TicTacToe.UI
 
             for (int i = 0; i < 9; ++i)
             {
-                var cell = new ImageButton
+                var cell = new CardView(Mark.Empty.ToString(), CardsList.SelectionMode.Clickable, true)
                 {
-                    Source = Images.GetResource(Mark.Empty),
                     WidthRequest = BoardGames.UI.Images.Height,
                     HeightRequest = BoardGames.UI.Images.Height,
                 };
@@ -37,13 +38,13 @@ namespace TicTacToe.UI
             }
         }
 
-        public ImageButton GetCell(int pos) => cells[pos];
+        public CardView GetCell(int pos) => cells[pos];
 
         public void Update(Mark[] board)
         {
             for (int i = 0; i < cells.Count; ++i)
             {
-                cells[i].Source = Images.GetResource(board[i]);
+                cells[i].UpdateCard(board[i].ToString(), true);
             }
         }
     }
