@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using TextDevice;
 using TicTacToe.Logic;
 using Xunit;
 using Mode = TicTacToe.Logic.Logic.Mode;
@@ -84,6 +88,55 @@ namespace BoardGames.Tests
             turn.Value = new Turn(1, 7).Value;
             Assert.Equal(7, ((Turn)turn).Cell);
             Assert.Equal("7", turn.Value);
+        }
+
+        /// <summary>
+        /// A local round through App on the device stand-in: both hands show their marks, a taken cell is
+        /// refused with the message, the human taps free cells until the round ends with a winner (or a tie in
+        /// Naughts; a full board of crosses always holds a line), scores are 1 for the winner and 0 for the
+        /// other, and Next game starts round #2.
+        /// </summary>
+        [Theory]
+        [InlineData("TicTacToe", "Cross Naught")]
+        [InlineData("crosses", "Cross Cross")]
+        public void LocalRoundIsPlayedThroughThePage(string game, string marks)
+        {
+            var path = Path.Combine(Path.GetTempPath(), "boardgames-" + Guid.NewGuid() + ".json");
+            Environment.SetEnvironmentVariable("BOARDGAMES_SETTINGS", path);
+            File.WriteAllText(path, $"{{\"player_name\":\"Tom\",\"game_name\":\"{game}\",\"net_address\":\"http://127.0.0.1:1\"}}");
+            var phone = new Phone();
+            phone.Start(() => new BoardGames.App.App());
+            try
+            {
+                phone.WaitFor("Network connection failed");
+                phone.Send($"tap {phone.Number("StartBtn")}");
+                var screen = phone.WaitFor("TicTacToeTable");
+                var hands = screen.Substring(0, screen.IndexOf("TicTacToeTable"));
+                Assert.Equal(marks, string.Join(" ", Regex.Matches(hands, @"Card=(\w+)").Select(m => m.Groups[1].Value).OrderBy(m => m)));
+
+                var refused = false;
+                for (var deadline = DateTime.UtcNow.AddSeconds(30); !(screen = phone.Screen).Contains("Next game"); Thread.Sleep(50))
+                {
+                    Assert.True(DateTime.UtcNow < deadline, screen);
+                    var cells = Regex.Matches(screen.Substring(screen.IndexOf("TicTacToeTable")), @"\[(\d+) CardView Card=(\w+)").Take(9);
+                    var taken = cells.FirstOrDefault(cell => cell.Groups[2].Value != "Empty");
+                    refused |= screen.Contains("It is not your turn.");
+                    if (screen.Contains("Tom (bg"))
+                        phone.Send("tap " + (refused || taken == null ? cells.First(cell => cell.Groups[2].Value == "Empty") : taken).Groups[1].Value);
+                }
+                Assert.True(refused);
+                var winner = Regex.Match(screen, @"(\w+) won round #1").Groups[1].Value;
+                Assert.True(winner != "" || game == "TicTacToe" && screen.Contains("Round #1 is tied"), screen);
+                foreach (var name in new[] { "Tom", "Ziggy" })
+                    Assert.Contains($"\n{name}  {(name == winner ? 1 : 0)}  {(name == winner ? 1 : 0)}\n", screen);
+
+                phone.Send($"tap {phone.Number("Next game")}");
+                phone.WaitFor("Round #2");
+            }
+            finally
+            {
+                phone.Quit();
+            }
         }
     }
 }
