@@ -215,6 +215,15 @@ namespace TextDevice
 			if (element is NavigationPage navigation && hooked.Add(navigation))
 			{
 				navigation.Pushed += (sender, args) => Loop.Post(showPages);
+				// As on a phone, a popped page disappears while it is still on the navigation stack.
+				((INavigationPageController)navigation).PopRequested += (sender, args) =>
+				{
+					if (args.Page == shownLeaf)
+					{
+						shownLeaf = null;
+						args.Page.SendDisappearing();
+					}
+				};
 				navigation.Popped += (sender, args) => Loop.Post(showPages);
 				navigation.PoppedToRoot += (sender, args) => Loop.Post(showPages);
 			}
