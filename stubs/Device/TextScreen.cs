@@ -71,12 +71,14 @@ namespace TextDevice
 		{
 			switch (element)
 			{
-				case Label label:
-					return string.IsNullOrEmpty(label.Text) ? null : label.Text.Replace("\n", " / ") + colors(label.BackgroundColor, label.TextColor);
+				case Label label when !string.IsNullOrEmpty(label.Text ?? label.FormattedText?.ToString()):
+					return (label.Text ?? label.FormattedText.ToString()).Replace("\n", " / ") + colors(label.BackgroundColor, label.TextColor);
+				case Label _:
+					return null;
 				case Button button:
-					return number(element, button.Text);
-				case ImageButton _ when !own:
-					return number(element, fieldName(element) ?? "ImageButton");
+					return number(element, button.Text + colors(button.BackgroundColor, Color.Default));
+				case ImageButton imageButton when !own:
+					return number(element, (fieldName(element) ?? "ImageButton") + colors(imageButton.BackgroundColor, Color.Default));
 				case Entry entry:
 					return number(element, string.IsNullOrEmpty(entry.Text) ? $"Entry ({entry.Placeholder})" : "Entry: " + entry.Text);
 				case Picker picker:
@@ -92,7 +94,8 @@ namespace TextDevice
 			if (!own && !tappable)
 				return null;
 			var name = fieldName(element);
-			var text = (name != null && name != element.GetType().Name ? name + " " : "") + element.GetType().Name + properties(element);
+			var text = (name != null && name != element.GetType().Name ? name + " " : "") + element.GetType().Name + properties(element) +
+				(element is VisualElement visual ? colors(visual.BackgroundColor, Color.Default) : "");
 			return element is ImageButton || tappable ? number(element, text) : text;
 		}
 
