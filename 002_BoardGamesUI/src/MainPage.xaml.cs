@@ -234,7 +234,8 @@ namespace BoardGames.UI
             gamesList?.Dispose();
             gamesList = new GamesList(appSettings);
 
-            gamesList.ErrorOccured += delegate (object sender, Exception ex) { NetGamesList_ErrorOccured(ex); };
+            // A late error of a list since replaced, disposed or switched to local mode is dropped.
+            gamesList.ErrorOccured += delegate (object sender, Exception ex) { if (sender == gamesList && gamesList.Connected) NetGamesList_ErrorOccured(ex); };
             gamesList.ListUpdated += delegate (object sender, EventArgs args) { NetGamesList_Updated(); };
 
             setConnectingUIState(true);
