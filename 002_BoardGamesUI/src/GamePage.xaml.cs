@@ -510,8 +510,9 @@ namespace BoardGames.UI
             // otherwise cancel it
             if (engine.IsNetworkGame && Navigation.NavigationStack.LastOrDefault() == this)
             {
-                // The user tapped Back arrow
-                if (HumanPlayerID != null && Logic != null && Logic.WinnerID != null)
+                // The user tapped Back arrow. After a round's end the engine has dropped its
+                // logic, and the round-end panel shows the winner with the Next button.
+                if (HumanPlayerID != null && (Logic != null && Logic.WinnerID != null || FinishRoundPanel.IsVisible && NextRoundBtn.IsVisible))
                 {
                     engine.Finish();
                 }

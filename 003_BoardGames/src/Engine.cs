@@ -228,7 +228,8 @@ namespace BoardGames
 		public void roundLoop()
 		{
 			PerformanceCounters.Instance.Start();
-			if (IsNetworkGame)
+			// A game finished while waiting for a new round has no round to read turns of.
+			if (IsNetworkGame && Logic != null)
 				lock (statusLock)
 					processNetworkTurns();
 
