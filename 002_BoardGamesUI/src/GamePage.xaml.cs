@@ -359,6 +359,11 @@ namespace BoardGames.UI
 
         void IEngineState.BeforeTurn(ITurn turn)
         {
+            if (engine == null)
+            {
+                return;
+            }
+
             stopFlashing();
 
             // The human is about to act, so a leftover message would cover the table.
@@ -384,6 +389,11 @@ namespace BoardGames.UI
 
         public virtual void AfterTurn(ITurn turn)
         {
+            if (engine == null)
+            {
+                return;
+            }
+
             // Update UI as turn is made, but if turns are animated
             // wait until all animations are over
             if (turnsQueue.IsEmpty())
@@ -522,8 +532,8 @@ namespace BoardGames.UI
                     engine.Cancel();
                 }
 
-                // With engine null, OnFinishGame, OnFinishRound and updateRoundNumberInUI return
-                // early from now on.
+                // With engine null, BeforeTurn, AfterTurn, OnFinishGame, OnFinishRound and
+                // updateRoundNumberInUI return early from now on.
                 engine = null;
                 turnsQueue = null;
             }
