@@ -246,9 +246,9 @@ namespace BoardGames
 			System.Diagnostics.Trace.Assert(updatedGame != null);
 			// Fills the empty seats up to PlayersCount. AI names are indexed by Count - 1, because
 			// seat 0 is the human: with 1 player the first AI gets name[0] and ID 1. The names
-			// array needs PlayersCount - 1 entries. A game another device already started keeps
-			// its seats.
-			while (updatedGame.Status == GameStatus.Waiting && updatedGame.Players.Count < appSettings.PlayersCount)
+			// array needs PlayersCount - 1 entries. A game another device already started, or a
+			// clone holding its round's deal, keeps its seats.
+			while (updatedGame.Status == GameStatus.Waiting && !updatedGame.CurrentRoundID.HasValue && updatedGame.Players.Count < appSettings.PlayersCount)
 			{
 				updatedGame = addAIPlayer(gameId, appSettings.AIPlayerNames[updatedGame.Players.Count - 1], updatedGame.Players.Count, null);
 			}

@@ -161,6 +161,9 @@ namespace BoardGames.Server
 					var userID = arg(query, "UserID");
 					var starter = settings.PlayerWithId(userID) ?? (users.ContainsKey(userID) ? settings.PlayerWithName(users[userID].Name) : null);
 					settings.AIControllerID = starter?.ID ?? userID;
+					// The clone's other human players have no device: they become computer players.
+					if (game.Cloned)
+						settings.Players.ForEach(player => player.AI |= player.ID != settings.AIControllerID);
 					settings.Status = GameStatus.Starting;
 					settings.StartDate = DateTime.Now;
 				}
@@ -211,7 +214,7 @@ namespace BoardGames.Server
 					return null;
 				var sourceGame = games[source.GameID];
 				var game = new Game { Name = sourceGame.Name, Cloned = true, Settings = new GameSettings(++lastID) };
-				game.Settings.Players.AddRange(sourceGame.Settings.Players);
+				game.Settings.Players.AddRange(sourceGame.Settings.Players.Select(player => new GameSettings.Player { ID = player.ID, Name = player.Name, AI = player.AI }));
 				games[game.Settings.ID] = game;
 				var round = new StoredRound
 				{
