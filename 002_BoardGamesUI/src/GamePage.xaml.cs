@@ -359,6 +359,11 @@ namespace BoardGames.UI
 
         void IEngineState.BeforeTurn(ITurn turn)
         {
+            if (engine == null)
+            {
+                return;
+            }
+
             stopFlashing();
 
             // The human is about to act, so a leftover message would cover the table.
@@ -384,6 +389,11 @@ namespace BoardGames.UI
 
         public virtual void AfterTurn(ITurn turn)
         {
+            if (engine == null)
+            {
+                return;
+            }
+
             // Update UI as turn is made, but if turns are animated
             // wait until all animations are over
             if (turnsQueue.IsEmpty())
@@ -510,8 +520,9 @@ namespace BoardGames.UI
             // otherwise cancel it
             if (engine.IsNetworkGame && Navigation.NavigationStack.LastOrDefault() == this)
             {
-                // The user tapped Back arrow
-                if (HumanPlayerID != null && Logic != null && Logic.WinnerID != null)
+                // The user tapped Back arrow. After a round's end the engine has dropped its
+                // logic, and the round-end panel shows the winner with the Next button.
+                if (HumanPlayerID != null && (Logic != null && Logic.WinnerID != null || FinishRoundPanel.IsVisible && NextRoundBtn.IsVisible))
                 {
                     engine.Finish();
                 }
@@ -521,8 +532,8 @@ namespace BoardGames.UI
                     engine.Cancel();
                 }
 
-                // With engine null, OnFinishGame, OnFinishRound and updateRoundNumberInUI return
-                // early from now on.
+                // With engine null, BeforeTurn, AfterTurn, OnFinishGame, OnFinishRound and
+                // updateRoundNumberInUI return early from now on.
                 engine = null;
                 turnsQueue = null;
             }
