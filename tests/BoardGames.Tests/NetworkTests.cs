@@ -119,7 +119,8 @@ namespace BoardGames.Tests
 		/// <summary>Taps a Tic-Tac-Toe cell, 0 to 8 row by row, once the board shows.</summary>
 		void tapCell(int cell)
 		{
-			var first = Regex.Match(phone.Screen, @"\[(\d+) ImageButton");
+			var screen = phone.Screen;
+			var first = Regex.Match(screen.Substring(Math.Max(0, screen.IndexOf("TicTacToeTable"))), @"\[(\d+) CardView");
 			if (first.Success)
 				phone.Send($"tap {int.Parse(first.Groups[1].Value) + cell}");
 		}
