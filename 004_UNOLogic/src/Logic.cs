@@ -192,6 +192,8 @@ namespace UNO.Logic
 			{
 				playCard(card, false);
 				currentHandIndex = tempHandIndex;
+				// nextHand cleared the turn; the loop and the last copy's UNO check still need it.
+				CurrentTurn = turn as Turn;
 			}
 
 			playCard(card, true);

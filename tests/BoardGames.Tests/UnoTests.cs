@@ -1,0 +1,201 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using BoardGames;
+using UNO.Logic;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace BoardGames.Tests
+{
+	public class UnoTests
+	{
+		const string Deck8 = "Yellow-V3 Yellow-V4 Yellow-V6 Yellow-V7 Yellow-V8 Yellow-V9 Green-V1 Green-V2";
+
+		/// <summary>
+		/// The logic deals six cards to each seat in order, then turns up the table card; the first
+		/// seat (ID 1) starts.
+		/// </summary>
+		static Logic deal(int players, string cards)
+		{
+			var settings = new GameSettings(-1);
+			for (int id = 1; id <= players; id++)
+				settings.Players.Add(new GameSettings.Player { ID = id, Name = "P" + id, AI = true });
+			return new Logic(settings, new Round { StartingUserID = 1, InitialCards = cards.Split(' ', StringSplitOptions.RemoveEmptyEntries) });
+		}
+
+		static Deck.Card card(string name)
+		{
+			var card = new Deck.Card();
+			card.Parse(name);
+			return card;
+		}
+
+		static Turn play(string name, int count = 1, bool uno = false) => new Turn(uno, card(name), count);
+
+		static string hand(Logic logic, int id) => string.Join(" ", ((IHand)logic.GetHand(id)).GetCards());
+
+		[Fact]
+		public void MatchingCardsArePlayedSeveralAtOnceWildWithItsSuitOrACardIsTakenThenPassed()
+		{
+			var logic = deal(2, "Red-V9 Red-V9 Blue-V5 Green-V7 Special-ChooseColor Red-V2 " +
+				"Blue-V9 Blue-V1 Green-V3 Blue-V2 Yellow-V1 Yellow-V2 Red-V5 " + Deck8);
+
+			Assert.Equal("Red-V5", logic.CurrentCard.ToString());
+			Assert.True(logic.CanMakeTurn(play("Red-V2")));
+			Assert.True(logic.CanMakeTurn(play("Blue-V5")));
+			Assert.True(logic.CanMakeTurn(play("Special-ChooseColor")));
+			Assert.False(logic.CanMakeTurn(play("Green-V7")));
+			logic.AllowAnyCardPlay = true;
+			Assert.True(logic.CanMakeTurn(play("Green-V7")));
+			logic.AllowAnyCardPlay = false;
+
+			logic.MakeTurn(play("Red-V9", 2));
+			Assert.Equal(("Blue-V5 Green-V7 Special-ChooseColor Red-V2", "Red-V9", 2), (hand(logic, 1), logic.CurrentCard.ToString(), logic.CurrentHandID));
+
+			logic.MakeTurn(play("Blue-V9"));
+			// The wild card leaves the hand as Special and lies on the table with its chosen suit.
+			logic.MakeTurn(play("Green-ChooseColor"));
+			Assert.Equal(("Blue-V5 Green-V7 Red-V2", "Green-ChooseColor", 2), (hand(logic, 1), logic.CurrentCard.ToString(), logic.CurrentHandID));
+			Assert.True(logic.CanMakeTurn(play("Green-V3")));
+			Assert.False(logic.CanMakeTurn(play("Blue-V1")));
+
+			// The deck first gives one card and keeps the turn, then passes it.
+			Assert.Equal(1, logic.GetSkipTurn().CardsCount);
+			logic.MakeTurn(logic.GetSkipTurn());
+			Assert.Equal(("Blue-V1 Green-V3 Blue-V2 Yellow-V1 Yellow-V2 Yellow-V3", 2, false), (hand(logic, 2), logic.CurrentHandID, logic.CanTakeOneMoreCard));
+			Assert.Equal((true, 0), (logic.GetSkipTurn().Card == null, logic.GetSkipTurn().CardsCount));
+			logic.MakeTurn(logic.GetSkipTurn());
+			Assert.Equal((6, 1, true), (logic.GetHand(2).Length, logic.CurrentHandID, logic.CanTakeOneMoreCard));
+		}
+
+		[Fact]
+		public void AttacksAreAnsweredOnlyInKindAddUpAndAreTakenWhole()
+		{
+			var logic = deal(3, "Red-PlusTwo Special-ChooseColorPlusFour Red-V1 Red-V2 Red-V3 Red-V4 " +
+				"Blue-V7 Blue-PlusTwo Special-ChooseColorPlusFour Red-V7 Green-V1 Green-V2 " +
+				"Special-ChooseColorPlusFour Green-V3 Green-V4 Green-V5 Green-V6 Green-V7 Red-V5 " + Deck8 + " " + Deck8);
+
+			logic.MakeTurn(play("Red-PlusTwo"));
+			Assert.Equal((2, true, 2), (logic.CurrentHandID, logic.IsUnderAttack, logic.AttackingCardsCount));
+			Assert.False(logic.CanMakeTurn(play("Red-V7")));
+			Assert.False(logic.CanMakeTurn(play("Blue-ChooseColorPlusFour")));
+			Assert.True(logic.CanMakeTurn(play("Blue-PlusTwo")));
+			Assert.Equal("Blue-PlusTwo", logic.GetAITurn().GetCards().Single());
+			Assert.Equal(2, logic.GetSkipTurn().CardsCount);
+
+			logic.MakeTurn(play("Blue-PlusTwo"));
+			Assert.Equal((3, 4), (logic.CurrentHandID, logic.AttackingCardsCount));
+
+			// Taking the attack's cards leaves the player to move on.
+			logic.MakeTurn(logic.GetSkipTurn());
+			Assert.Equal((3, false, 10), (logic.CurrentHandID, logic.IsUnderAttack, logic.GetHand(3).Length));
+
+			logic.MakeTurn(play("Yellow-ChooseColorPlusFour"));
+			Assert.Equal((1, 4), (logic.CurrentHandID, logic.AttackingCardsCount));
+			Assert.False(logic.CanMakeTurn(play("Yellow-V3")));
+			logic.MakeTurn(play("Red-ChooseColorPlusFour"));
+			Assert.Equal((2, 8), (logic.CurrentHandID, logic.GetSkipTurn().CardsCount));
+		}
+
+		[Fact]
+		public void UnoMustBeCalledExactlyWhenOneCardIsLeftOrTwoCardsAreTaken()
+		{
+			const string cards = "Red-V1 Red-V1 Red-V1 Red-V1 Red-V1 Red-V2 Red-V4 Blue-V1 Blue-V2 Blue-V3 Blue-V4 Blue-V5 Red-V9 " + Deck8;
+
+			foreach (var (uno, name, count, left) in new[] { (true, "Red-V1", 5, 1), (false, "Red-V1", 5, 3), (true, "Red-V1", 4, 4), (false, "Red-V1", 4, 2), (true, "Red-V2", 1, 7) })
+			{
+				var logic = deal(2, cards);
+				logic.MakeTurn(play(name, count, uno));
+				Assert.Equal((uno, count, left, left != 6 - count, 2), (uno, count, logic.GetHand(1).Length, logic.UnoRuleViolated, logic.CurrentHandID));
+			}
+
+			var game = deal(2, cards);
+			game.MakeTurn(play("Red-V1", 4));
+			game.MakeTurn(play("Red-V4"));
+			game.MakeTurn(play("Red-V2"));
+			Assert.Equal(("Red-V1 Yellow-V3 Yellow-V4", true), (hand(game, 1), game.UnoRuleViolated));
+		}
+
+		[Fact]
+		public void ReverseSkipsWithTwoPlayersAndTurnsTheOrderWithMore()
+		{
+			var two = deal(2, "Red-ChangeDirection Red-V1 Red-V2 Red-V3 Red-V4 Red-V6 Blue-V1 Blue-V2 Blue-V3 Blue-V4 Blue-V5 Blue-V6 Red-V5 " + Deck8);
+			two.MakeTurn(play("Red-ChangeDirection"));
+			Assert.Equal(1, two.CurrentHandID);
+
+			var three = deal(3, "Red-ChangeDirection Red-V1 Red-V2 Red-V3 Red-V4 Red-V6 " +
+				"Red-SkipTurn Blue-V1 Blue-V2 Blue-V3 Blue-V4 Blue-V5 Red-V3 Green-V1 Green-V2 Green-V3 Green-V4 Green-V5 Red-V5 " + Deck8);
+			three.MakeTurn(play("Red-ChangeDirection"));
+			Assert.Equal(3, three.CurrentHandID);
+			three.MakeTurn(play("Red-V3"));
+			Assert.Equal(2, three.CurrentHandID);
+			three.MakeTurn(play("Red-SkipTurn"));
+			Assert.Equal(3, three.CurrentHandID);
+		}
+
+		[Fact]
+		public void LastCardWinsGivesAPendingAttackAndHandsScoreMinusTheirCards()
+		{
+			var logic = deal(2, "Red-V1 Red-V1 Red-V1 Red-V1 Red-V1 Red-PlusTwo " +
+				"Red-V4 Special-ChooseColor Blue-SkipTurn Green-V9 Yellow-V0 Blue-V5 Red-V9 " + Deck8);
+
+			logic.MakeTurn(play("Red-V1", 5, true));
+			logic.MakeTurn(play("Red-V4"));
+			Assert.Null(logic.WinnerID);
+			logic.MakeTurn(play("Red-PlusTwo"));
+
+			Assert.Equal((1, false, 7), (logic.WinnerID, logic.UnoRuleViolated, logic.GetHand(2).Length));
+			Assert.Equal((0, -(50 + 20 + 9 + 0 + 5 + 3 + 4)), (logic.GetPlayerScore(1), logic.GetPlayerScore(2)));
+		}
+
+		[Fact]
+		public void DeckAndTurnsSurviveTheirStringForm()
+		{
+			var cards = new Rules().GetInitialDeck(4).ToStringList().ToList();
+			Assert.Equal((108, 8, 1, 2), (cards.Count, cards.Count(c => c.StartsWith("Special-")), cards.Count(c => c == "Blue-V0"), cards.Count(c => c == "Blue-PlusTwo")));
+			var deck = new Deck();
+			deck.Parse(cards);
+			Assert.Equal(cards, deck.ToStringList());
+
+			var turn = new Turn();
+			turn.Value = new Turn(true, card("Yellow-ChooseColorPlusFour"), 2).Value;
+			Assert.Equal((true, CardSuit.Yellow, CardValue.ChooseColorPlusFour, 2), (turn.UNO, turn.Card.Suit, turn.Card.Value, turn.CardsCount));
+
+			turn.Value = new Turn(4).Value;
+			Assert.Equal(("False;;4", true, 4), (turn.Value, turn.Card == null, turn.GetCards().Count(c => c == null)));
+		}
+	
+		[Fact]
+		public void EveryCardStringAndTheTableImagesHaveAnEmbeddedImage()
+		{
+			// Images read Application.Current's theme: without a device, a bare application on a
+			// platform that answers every call with its default.
+			if (Application.Current == null)
+			{
+				Device.PlatformServices = DispatchProxy.Create<IPlatformServices, DefaultPlatform>();
+				DependencyService.Register<ISystemResourcesProvider, DefaultPlatform>();
+				new Application();
+			}
+			UNO.UI.Images.Start();
+
+			var wilds = from suit in new[] { CardSuit.Green, CardSuit.Yellow, CardSuit.Blue, CardSuit.Red }
+						from value in new[] { CardValue.ChooseColor, CardValue.ChooseColorPlusFour }
+						select new Deck.Card { Suit = suit, Value = value }.ToString();
+			var keys = new Rules().GetInitialDeck(2).ToStringList().Concat(wilds).Concat(new[] { "uno-back", "uno", "uno-toggled" }).Distinct().ToList();
+
+			Assert.Equal(65, keys.Count);
+			Assert.All(keys, key => Assert.NotNull(((StreamImageSource)BoardGames.UI.Images.GetResource(key)).Stream(CancellationToken.None).Result));
+		}
+
+		public class DefaultPlatform : DispatchProxy, ISystemResourcesProvider
+		{
+			protected override object Invoke(MethodInfo method, object[] args) =>
+				method.Name == nameof(IPlatformServices.GetAssemblies) ? new Assembly[0] : method.ReturnType.IsValueType ? Activator.CreateInstance(method.ReturnType) : null;
+
+			public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+		}
+	}
+}
