@@ -1,7 +1,7 @@
 // Stand-in for a phone running a Xamarin.Forms app (the platform backend's part): it initialises
 // Xamarin.Forms on a main loop, loads the application, lays its pages out at the screen size,
-// sends them Appearing and Disappearing as they are shown and hidden, and shows alerts. What the
-// screen shows is printed as text (TextScreen) and commands act on it.
+// sends them Appearing and Disappearing as they are shown and hidden, and shows alerts and action
+// sheets. What the screen shows is printed as text (TextScreen) and commands act on it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +24,7 @@ namespace TextDevice
 
 		readonly TextScreen textScreen;
 		readonly List<AlertArguments> alerts = new List<AlertArguments>();
+		readonly List<ActionSheetArguments> sheets = new List<ActionSheetArguments>();
 		readonly HashSet<Element> hooked = new HashSet<Element>();
 		readonly object screenLock = new object();
 		string screen = "";
@@ -85,6 +86,7 @@ namespace TextDevice
 		public void Quit()
 		{
 			MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+			MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
 			Loop.Quit();
 			if (!Loop.IsLoopThread)
 				loopThread?.Join();
@@ -134,6 +136,8 @@ namespace TextDevice
 
 		internal IList<AlertArguments> Alerts => alerts;
 
+		internal IList<ActionSheetArguments> Sheets => sheets;
+
 		internal Page TopPage => App?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? App?.MainPage;
 
 		internal static Page Leaf(Page page) => page is NavigationPage navigation ? Leaf(navigation.CurrentPage) : page;
@@ -150,6 +154,7 @@ namespace TextDevice
 			App.ModalPushed += (sender, args) => Loop.Post(showPages);
 			App.ModalPopped += (sender, args) => Loop.Post(showPages);
 			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => alerts.Add(args));
+			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => sheets.Add(args));
 			// As on a phone, the main page shows before the app's OnStart runs.
 			showPages();
 			Refresh(false);

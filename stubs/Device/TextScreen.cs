@@ -13,7 +13,7 @@ namespace TextDevice
 {
 	class TextScreen
 	{
-		const string Help = "commands: tap N, type N TEXT, pick N ITEM, toggle N, back, ok, cancel, show, quit";
+		const string Help = "commands: tap N, type N TEXT, pick N ITEM, toggle N, back, ok, cancel, choose ITEM, show, quit";
 		static readonly Assembly forms = typeof(Element).Assembly;
 		static readonly Dictionary<Color, string> colorNames = typeof(Color).GetFields(BindingFlags.Public | BindingFlags.Static)
 			.Where(f => f.FieldType == typeof(Color)).GroupBy(f => (Color)f.GetValue(null)).ToDictionary(g => g.Key, g => g.First().Name);
@@ -39,6 +39,8 @@ namespace TextDevice
 			lines.Add("---");
 			foreach (var alert in phone.Alerts)
 				lines.Add($"ALERT {alert.Title}: {alert.Message?.Replace("\n", " / ")}  ({(alert.Accept != null ? $"ok = {alert.Accept}, " : "")}cancel = {alert.Cancel})");
+			foreach (var sheet in phone.Sheets)
+				lines.Add($"SHEET {sheet.Title}: {string.Join(", ", sheet.Buttons)}  (choose ITEM{(sheet.Cancel != null ? $", or {sheet.Cancel}" : "")})");
 			foreach (var line in lines)
 				text.Append(line).Append('\n');
 			shownNumbers = numbered.ToList();
@@ -164,6 +166,13 @@ namespace TextDevice
 					var alert = phone.Alerts[0];
 					phone.Alerts.RemoveAt(0);
 					alert.SetResult(parts[0] == "ok" && alert.Accept != null);
+					return null;
+				case "choose":
+					if (phone.Sheets.Count == 0)
+						return "no action sheet";
+					var sheet = phone.Sheets[0];
+					phone.Sheets.RemoveAt(0);
+					sheet.SetResult(string.Join(" ", parts.Skip(1)));
 					return null;
 			}
 			if (parts.Length < 2 || !int.TryParse(parts[1], out var n) || n < 1 || n > shownNumbers.Count)
