@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using BoardGames;
+using TextDevice;
 using UNO.Logic;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -168,6 +172,134 @@ namespace BoardGames.Tests
 			Assert.Equal(("False;;4", true, 4), (turn.Value, turn.Card == null, turn.GetCards().Count(c => c == null)));
 		}
 	
+		/// <summary>Sends a command to the phone and waits until the screen changed.</summary>
+		static string act(Phone phone, string command)
+		{
+			var before = phone.Screen;
+			phone.Send(command);
+			for (var deadline = DateTime.UtcNow.AddSeconds(10); phone.Screen == before; Thread.Sleep(10))
+				Assert.True(DateTime.UtcNow < deadline, $"nothing changed after '{command}':\n{before}");
+			return phone.Screen;
+		}
+
+		/// <summary>
+		/// The screen once it stayed for 100 ms: the engine takes a new turn only a moment after
+		/// it showed the last one (a person is never quicker).
+		/// </summary>
+		static string stable(Phone phone)
+		{
+			for (var screen = phone.Screen; ; screen = phone.Screen)
+			{
+				Thread.Sleep(100);
+				if (screen == phone.Screen)
+					return screen;
+			}
+		}
+
+		/// <summary>The human's cards on the screen: number, suit, value.</summary>
+		static List<(string n, string suit, string value)> annHand(string screen) =>
+			Regex.Matches(Regex.Match(screen, @"\n  Ann[^\n]*\n  CardsList\n([^\n]*)").Groups[1].Value, @"\[(\d+) CardView Card=(\w+)-(\w+)")
+				.Select(m => (m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value)).ToList();
+
+		/// <summary>
+		/// A local round of two through App on the device stand-in, in debug mode (no animations):
+		/// the human takes a card and passes, is refused a card that does not match with the
+		/// message, plays matching cards (all equal copies at once, a wild card with the suit chosen
+		/// on the action sheet, UNO called with the last but one card) or takes cards until the
+		/// round ends with a winner and the scores; Next game starts round #2.
+		/// </summary>
+		[Fact]
+		public void LocalRoundIsPlayedThroughThePage()
+		{
+			var path = Path.Combine(Path.GetTempPath(), "boardgames-" + Guid.NewGuid() + ".json");
+			Environment.SetEnvironmentVariable("BOARDGAMES_SETTINGS", path);
+			File.WriteAllText(path, "{\"player_name\":\"Ann\",\"game_name\":\"uno\",\"debug\":\"True\",\"net_address\":\"http://127.0.0.1:1\"}");
+			Extensions.Rnd = new Random(8);
+			var phone = new Phone();
+			phone.Start(() => new BoardGames.App.App());
+			try
+			{
+				phone.WaitFor("Network connection failed");
+				phone.Send($"tap {phone.Number("StartBtn")}");
+				var screen = phone.WaitFor("UnoTable");
+				bool took = false, refused = false;
+				var played = 0;
+				for (var deadline = DateTime.UtcNow.AddSeconds(60); !(screen = stable(phone)).Contains("Next game");)
+				{
+					Assert.True(DateTime.UtcNow < deadline, screen);
+					if (!screen.Contains("Ann (bg"))
+						continue;
+					var hand = annHand(screen);
+					var table = Regex.Match(screen, @"\[(\d+) table UnoTable\]\n  \[(\d+) DeckBtn\]\n  CurrentCard CardsList\n    \[\d+ CardView Card=(\w+)-(\w+)[^\n]*\n  \[(\d+) UnoSw ImageSwitch IsToggled=False\]");
+					string tableNo = table.Groups[1].Value, deck = table.Groups[2].Value, suit = table.Groups[3].Value, value = table.Groups[4].Value;
+					// Under attack only a card of the same value is taken; the screen does not say
+					// whether the +2 or +4 on the table still attacks, so such a card is tried first.
+					var attackCard = value == "PlusTwo" || value.EndsWith("PlusFour");
+					var playable = hand.Where(c => c.suit == suit || c.value == value || c.suit == "Special").OrderByDescending(c => c.value == value).ToList();
+					var other = hand.FirstOrDefault(c => c.suit != suit && c.value != value && c.suit != "Special");
+					if (!took && !attackCard)
+					{
+						act(phone, $"tap {deck}");
+						Assert.Contains("Ann (bg", screen = stable(phone));
+						Assert.Equal(hand.Count + 1, annHand(screen).Count);
+						act(phone, $"tap {phone.Number("DeckBtn")}");
+						took = true;
+					}
+					else if (!refused && other.n != null)
+					{
+						act(phone, $"tap {other.n}");
+						Assert.Contains("It is not your turn.", act(phone, $"tap {tableNo}"));
+						act(phone, $"tap {phone.Number("MainLayout")}");
+						refused = true;
+					}
+					else if (playable.Count == 0)
+						act(phone, $"tap {deck}");
+					else
+					{
+						var copies = hand.Where(c => c.suit == playable[0].suit && c.value == playable[0].value).ToList();
+						var uno = hand.Count - copies.Count == 1;
+						if (uno)
+							act(phone, $"tap {table.Groups[5].Value}");
+						foreach (var copy in copies)
+							act(phone, $"tap {copy.n}");
+						screen = act(phone, $"tap {tableNo}");
+						if (screen.Contains("It is not your turn."))
+						{
+							// An attack: the deck gives its cards.
+							Assert.True(attackCard, screen);
+							act(phone, $"tap {phone.Number("MainLayout")}");
+							if (uno)
+								act(phone, $"tap {table.Groups[5].Value}");
+							act(phone, $"tap {deck}");
+							continue;
+						}
+						if (playable[0].suit == "Special")
+						{
+							Assert.Contains("SHEET Choose a colour: Green, Yellow, Blue, Red", screen);
+							screen = act(phone, "choose Red");
+						}
+						// The cards left the hand (unless the round ended and its winner's last +2 or +4
+						// came back), and no penalty: UNO was called exactly when due.
+						Assert.DoesNotContain("UNO! +2", screen);
+						if (!screen.Contains("Next game"))
+							Assert.Equal(hand.Count - copies.Count, annHand(screen).Count);
+						played++;
+					}
+				}
+				Assert.True(took && refused && played > 0, screen);
+				var winner = Regex.Match(screen, @"(\w+) won round #1").Groups[1].Value;
+				Assert.Contains($"\n{winner}  0  0\n", screen);
+				Assert.Matches($@"\n{(winner == "Ann" ? "Ziggy" : "Ann")}  (-\d+)  \1\n", screen);
+
+				phone.Send($"tap {phone.Number("Next game")}");
+				phone.WaitFor("Round #2");
+			}
+			finally
+			{
+				phone.Quit();
+			}
+		}
+
 		[Fact]
 		public void EveryCardStringAndTheTableImagesHaveAnEmbeddedImage()
 		{
