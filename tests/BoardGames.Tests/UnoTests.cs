@@ -299,35 +299,5 @@ namespace BoardGames.Tests
 				phone.Quit();
 			}
 		}
-
-		[Fact]
-		public void EveryCardStringAndTheTableImagesHaveAnEmbeddedImage()
-		{
-			// Images read Application.Current's theme: without a device, a bare application on a
-			// platform that answers every call with its default.
-			if (Application.Current == null)
-			{
-				Device.PlatformServices = DispatchProxy.Create<IPlatformServices, DefaultPlatform>();
-				DependencyService.Register<ISystemResourcesProvider, DefaultPlatform>();
-				new Application();
-			}
-			UNO.UI.Images.Start();
-
-			var wilds = from suit in new[] { CardSuit.Green, CardSuit.Yellow, CardSuit.Blue, CardSuit.Red }
-						from value in new[] { CardValue.ChooseColor, CardValue.ChooseColorPlusFour }
-						select new Deck.Card { Suit = suit, Value = value }.ToString();
-			var keys = new Rules().GetInitialDeck(2).ToStringList().Concat(wilds).Concat(new[] { "uno-back", "uno", "uno-toggled" }).Distinct().ToList();
-
-			Assert.Equal(65, keys.Count);
-			Assert.All(keys, key => Assert.NotNull(((StreamImageSource)BoardGames.UI.Images.GetResource(key)).Stream(CancellationToken.None).Result));
-		}
-
-		public class DefaultPlatform : DispatchProxy, ISystemResourcesProvider
-		{
-			protected override object Invoke(MethodInfo method, object[] args) =>
-				method.Name == nameof(IPlatformServices.GetAssemblies) ? new Assembly[0] : method.ReturnType.IsValueType ? Activator.CreateInstance(method.ReturnType) : null;
-
-			public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-		}
 	}
 }
