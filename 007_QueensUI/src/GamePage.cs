@@ -312,9 +312,9 @@ namespace Queens.UI
 
             var card = getSingleSelectedCard();
 
-            // A click on one's own queens during a partial turn answers it: the selected card if
-            // there is one, otherwise fleeing.
-            if (view.ID == Logic.CurrentHandID && Logic.IsLastTurnPartial)
+            // A click on one's own queens during an attack answers it: the selected card if there
+            // is one, otherwise fleeing. A rose queen or take-a-chance pick is made on the table.
+            if (view.ID == Logic.CurrentHandID && Logic.IsLastTurnPartial && Logic.LastTurn.IsAttack)
             {
                 if (card == 0)
                 {
