@@ -172,8 +172,9 @@ namespace Queens.Logic
 			Turn? partialTurn = null;
 			if(turn.IsSingleCard && Deck.CardSuits[turn.Card] != CardSuit.Number)
 				partialTurn = processSpecialTurn( turn );
-			// The winner is checked before refilling, so a final turn does not draw.
-			if(checkWinner()) return; //Game has Ended
+			// The winner is checked before refilling, so a final turn does not draw; it still becomes
+			// the last turn, so no pending turn is left over it.
+			if(checkWinner()) { LastTurn = turn; return; } //Game has Ended
 			while(CurrentHand!.Count() < cardsInHand)
 				CurrentHand!.AddCard( Deck.DrawCard() );
 			// Who moves next: the target of a new pending turn, the same player for Rose, the
