@@ -185,6 +185,18 @@ namespace BoardGames.Tests
 			Assert.Null( logic.WinnerID );
 			logic.MakeTurn( new Turn( 11, Fire, 5 ) );
 			Assert.Equal( 10, logic.WinnerID );
+
+			// A queen given up to a knight can win the round: the winning turn is the last one, with no
+			// attack left pending (the page looked for the given-up queen and failed).
+			logic = newRound( 2, new[] { Chess, Fire, BlackKnight, V1, V1, Puzzle, V2, V2, V2, V2 } );
+			logic.MakeTurn( new Turn( 10, Chess, 3 ) ); // Heart
+			logic.MakeTurn( new Turn( 11, Puzzle, 1 ) ); // Cat
+			logic.MakeTurn( new Turn( 10, Fire, 6 ) ); // Pancake
+			logic.MakeTurn( new Turn( 11, V2 ) );
+			logic.MakeTurn( new Turn( 10, BlackKnight, 0, 11 ) );
+			logic.MakeTurn( logic.GetFleeTurn() );
+			Assert.Equal( 10, logic.WinnerID );
+			Assert.False( logic.IsLastTurnPartial );
 		}
 
 		[Fact]
