@@ -84,7 +84,7 @@ namespace TextDevice
 				case Switch sw:
 					return number(element, "Switch: " + (sw.IsToggled ? "on" : "off"));
 				case Image image:
-					return $"(Image {fieldName(element)})";
+					return $"(Image {fieldName(element)}{source(image.Source)})";
 				case BoxView box:
 					return $"(BoxView{colors(box.Color, Color.Default)})";
 			}
@@ -92,7 +92,7 @@ namespace TextDevice
 			if (!own && !tappable)
 				return null;
 			var name = fieldName(element);
-			var text = (name != null && name != element.GetType().Name ? name + " " : "") + element.GetType().Name + properties(element);
+			var text = (name != null && name != element.GetType().Name ? name + " " : "") + element.GetType().Name + properties(element) + source((element as ImageButton)?.Source);
 			return element is ImageButton || tappable ? number(element, text) : text;
 		}
 
@@ -123,6 +123,24 @@ namespace TextDevice
 						(property.PropertyType.IsPrimitive || property.PropertyType.IsEnum || property.PropertyType == typeof(string)))
 						text.Append($" {property.Name}={property.GetValue(element)}");
 			return text.ToString();
+		}
+
+		/// <summary>" name" of the embedded image a source shows ("X.images.name.png"), else "".</summary>
+		static string source(ImageSource source)
+		{
+			var resource = closureString((source as StreamImageSource)?.Stream);
+			return resource == null ? "" : " " + resource.Substring(resource.IndexOf(".images.") + 8).Replace(".png", "");
+		}
+
+		/// <summary>ImageSource.FromResource keeps the resource name in closures: the string among their fields.</summary>
+		static string closureString(object value)
+		{
+			if (value is string text)
+				return text.Contains(".images.") ? text : null;
+			var target = (value as Delegate)?.Target;
+			if (target == null || !target.GetType().Name.Contains("DisplayClass"))
+				return null;
+			return target.GetType().GetFields().Select(field => closureString(field.GetValue(target))).FirstOrDefault(found => found != null);
 		}
 
 		/// <summary>The name of the field that holds the element in one of its owners of the project's own.</summary>
