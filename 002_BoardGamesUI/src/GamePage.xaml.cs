@@ -596,7 +596,7 @@ namespace BoardGames.UI
             }
         }
 
-        protected void stopFlashing()
+        protected virtual void stopFlashing()
         {
             if (flashingElement != null)
             {

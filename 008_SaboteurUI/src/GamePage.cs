@@ -308,7 +308,7 @@ namespace Saboteur.UI
 		/// Also forgets the chosen cell, so the next cell click starts a fresh preview instead of
 		/// playing.
 		/// </summary>
-		protected void stopFlashing()
+		protected override void stopFlashing()
 		{
 			base.stopFlashing();
 			selectedCell = null;
@@ -316,8 +316,9 @@ namespace Saboteur.UI
 
 		private void startFlashing(Cell cell)
 		{
+			// Set after the base call, whose stopFlashing forgets the chosen cell.
+			base.startFlashing(new Image(), cell);
 			selectedCell = cell;
-			base.startFlashing(new Image(), selectedCell);
 			updateFlashingElement();
 		}
 
