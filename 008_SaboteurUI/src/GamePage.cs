@@ -108,6 +108,13 @@ namespace Saboteur.UI
 
 		protected override void updateTable()
 		{
+			// An ended round's logic is gone (the score panel shown again from the trophy): the
+			// board stays as it is.
+			if (Logic == null)
+			{
+				return;
+			}
+
 			foreach (Cell cell in table.GetCells())
 			{
 				CardValue cardOnTable = Logic.GetBoardCard(cell.Column, cell.Row);
@@ -141,7 +148,7 @@ namespace Saboteur.UI
 		protected override void showFinishRoundPanel(bool show)
 		{
 			base.showFinishRoundPanel(show);
-			if (show && Logic.WinnerID != null)
+			if (show && Logic?.WinnerID != null)
 			{
 				foreach (BoardGames.GameSettings.Player player in Settings.Players)
 				{
