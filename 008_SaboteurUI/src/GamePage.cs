@@ -108,6 +108,13 @@ namespace Saboteur.UI
 
 		protected override void updateTable()
 		{
+			// An ended round's logic is gone (the score panel shown again from the trophy): the
+			// board stays as it is.
+			if (Logic == null)
+			{
+				return;
+			}
+
 			foreach (Cell cell in table.GetCells())
 			{
 				CardValue cardOnTable = Logic.GetBoardCard(cell.Column, cell.Row);
@@ -141,7 +148,7 @@ namespace Saboteur.UI
 		protected override void showFinishRoundPanel(bool show)
 		{
 			base.showFinishRoundPanel(show);
-			if (show && Logic.WinnerID != null)
+			if (show && Logic?.WinnerID != null)
 			{
 				foreach (BoardGames.GameSettings.Player player in Settings.Players)
 				{
@@ -308,7 +315,7 @@ namespace Saboteur.UI
 		/// Also forgets the chosen cell, so the next cell click starts a fresh preview instead of
 		/// playing.
 		/// </summary>
-		protected void stopFlashing()
+		protected override void stopFlashing()
 		{
 			base.stopFlashing();
 			selectedCell = null;
@@ -316,8 +323,9 @@ namespace Saboteur.UI
 
 		private void startFlashing(Cell cell)
 		{
+			// Set after the base call, whose stopFlashing forgets the chosen cell.
+			base.startFlashing(new Image(), cell);
 			selectedCell = cell;
-			base.startFlashing(new Image(), selectedCell);
 			updateFlashingElement();
 		}
 
