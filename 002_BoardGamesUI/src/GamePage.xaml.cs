@@ -472,9 +472,14 @@ namespace BoardGames.UI
             // are no human players
             if (engine.AutoPlay || engine.HumanPlayerID == null)
             {
-                // Dropping the queue blocks new turns until OnNewRound creates a new one.
+                // Dropping the queue blocks new turns until OnNewRound creates a new one. The next
+                // round waits for the last turn's animations, which use the hands it refreshes.
+                var lastTurnQueue = turnsQueue;
                 turnsQueue = null;
-                engine.ContinueGame();
+                if (lastTurnQueue == null || lastTurnQueue.IsAllTurnsProcessed)
+                    engine.ContinueGame();
+                else
+                    lastTurnQueue.AllTurnsProcessed += (sender, args) => engine?.ContinueGame();
             }
         }
 

@@ -27,11 +27,11 @@ namespace BoardGames.Tests
 			public string LastTurn => Regex.Match(Text, @"LastTurn CardsList\n.*?Card=(\w+)").Groups[1].Value;
 		}
 
-		static Phone start(int players, int seed)
+		static Phone start(int players, int seed, bool autoPlay = false)
 		{
 			var path = Path.Combine(Path.GetTempPath(), "boardgames-" + Guid.NewGuid() + ".json");
 			File.WriteAllText(path, $"{{\"player_name\":\"Hu\",\"game_name\":\"queens\",\"players_count\":\"{players}\"," +
-				"\"net_address\":\"http://127.0.0.1:1\",\"debug\":\"True\"}");
+				$"\"net_address\":\"http://127.0.0.1:1\",\"debug\":\"{!autoPlay}\",\"auto_play\":\"{autoPlay}\"}}");
 			Environment.SetEnvironmentVariable("BOARDGAMES_SETTINGS", path);
 			Extensions.Rnd = new Random(seed);
 			var phone = new Phone();
@@ -257,6 +257,22 @@ namespace BoardGames.Tests
 					else
 						(seen, _) = play(phone, seen, answer: false);
 				}
+			}
+			finally
+			{
+				phone.Quit();
+			}
+		}
+
+		/// <summary>AutoPlay with animations: the next round waits for the last turn's animations, which use
+		/// the hands the new round refreshes (else the app ended on a card view no longer shown).</summary>
+		[Fact]
+		public void AutoPlayWithAnimationsGoesOnToTheNextRound()
+		{
+			var phone = start(2, 2, autoPlay: true);
+			try
+			{
+				phone.WaitFor("Round #3", 180000);
 			}
 			finally
 			{

@@ -230,7 +230,7 @@ namespace BoardGames.Tests
 					if (!screen.Contains("Ann (bg"))
 						continue;
 					var hand = annHand(screen);
-					var table = Regex.Match(screen, @"\[(\d+) table UnoTable\]\n  \[(\d+) DeckBtn\]\n  CurrentCard CardsList\n    \[\d+ CardView Card=(\w+)-(\w+)[^\n]*\n  \[(\d+) UnoSw ImageSwitch IsToggled=False\]");
+					var table = Regex.Match(screen, @"\[(\d+) table UnoTable\]\n  \[(\d+) DeckBtn\]\n  CurrentCard CardsList\n    \[\d+ CardView Card=(\w+)-(\w+)[^\n]*\n  \[(\d+) UnoSw ImageSwitch IsToggled=False[ \w-]*\]");
 					string tableNo = table.Groups[1].Value, deck = table.Groups[2].Value, suit = table.Groups[3].Value, value = table.Groups[4].Value;
 					// Under attack only a card of the same value is taken; the screen does not say
 					// whether the +2 or +4 on the table still attacks, so such a card is tried first.
