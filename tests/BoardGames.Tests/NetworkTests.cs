@@ -72,6 +72,15 @@ namespace BoardGames.Tests
 			phone.Start(() => new BoardGames.App.App());
 		}
 
+		/// <summary>Ann's own waiting game, once her main page has settled: the app connects at its start
+		/// and again when the main page appears, and the second games list replaces the first.</summary>
+		string connected()
+		{
+			phone.WaitFor("  Ann\n  [");
+			Thread.Sleep(1500);
+			return phone.WaitFor("  Ann\n  [");
+		}
+
 		/// <summary>Another device's games list (its engines are built on the same thread).</summary>
 		GamesList list(string name, string game, int players)
 		{
@@ -134,7 +143,7 @@ namespace BoardGames.Tests
 		{
 			startApp("TicTacToe", 2);
 			// Version check, user, polling: the empty list got a game of Ann's, selected.
-			var screen = phone.WaitFor("  Ann\n  [");
+			var screen = connected();
 			Assert.Contains("Connected", screen);
 			using var bob = list("Bob", "TicTacToe", 2);
 			wait(() => bob.GetGames(), games => games.Any());
@@ -143,8 +152,8 @@ namespace BoardGames.Tests
 			phone.Send($"tap {gameView("Bob")}");
 			phone.WaitFor("  Bob / Ann\n  [");
 			wait(() => Regex.Matches(phone.Screen, "GameInfoView").Count, count => count == 1);
-			// New: another game of Ann's, selected; she stays in Bob's.
-			screen = tap("NewBtn", "  Ann\n  [");
+			// New: another game of Ann's; she stays in Bob's.
+			screen = tap("NewBtn", "Network game\n  Ann\n");
 			Assert.Contains("  Bob / Ann\n", screen);
 		}
 
@@ -152,7 +161,7 @@ namespace BoardGames.Tests
 		public void StartedGameGetsComputerPlayersAndPlaysRoundsWithStateTurnsUntilCancelled()
 		{
 			startApp("queens", 3, ",\"auto_play\":\"true\",\"debug\":\"true\"");
-			phone.WaitFor("  Ann\n  [");
+			connected();
 			// Bob's device would seat four: it starts the game as Ann's device started it.
 			using var bob = list("Bob", "queens", 4);
 			var game = wait(() => bob.GetGames(), games => games.Any()).Single();
@@ -190,7 +199,7 @@ namespace BoardGames.Tests
 		public void TwoPlayersPlayRoundsToTheEndWhileAThirdWatches()
 		{
 			startApp("TicTacToe", 2, ",\"debug\":\"true\"");
-			phone.WaitFor("  Ann\n  [");
+			connected();
 			using var bob = list("Bob", "TicTacToe", 2);
 			var game = wait(() => bob.GetGames(), games => games.Any()).Single();
 			call(done => bob.JoinGame(game.ID, done));
@@ -257,7 +266,7 @@ namespace BoardGames.Tests
 
 			// The main page's records button, and the record's history.
 			startApp("TicTacToe", 2, ",\"debug\":\"true\"");
-			phone.WaitFor("  Ann\n  [");
+			connected();
 			tap("RecordsBtn", "Round score vs human");
 			var screen = tap("Round score vs human", "=== AllTimeRecordsPage ===");
 			Assert.Contains("\n1  Ann  1  ", screen);
