@@ -27,19 +27,8 @@ namespace BoardGames.Tests
 			public string LastTurn => Regex.Match(Text, @"LastTurn CardsList\n.*?Card=(\w+)").Groups[1].Value;
 		}
 
-		static Phone start(int players, int seed, bool autoPlay = false)
-		{
-			var path = Path.Combine(Path.GetTempPath(), "boardgames-" + Guid.NewGuid() + ".json");
-			File.WriteAllText(path, $"{{\"player_name\":\"Hu\",\"game_name\":\"queens\",\"players_count\":\"{players}\"," +
-				$"\"net_address\":\"http://127.0.0.1:1\",\"debug\":\"{!autoPlay}\",\"auto_play\":\"{autoPlay}\"}}");
-			Environment.SetEnvironmentVariable("BOARDGAMES_SETTINGS", path);
-			Extensions.Rnd = new Random(seed);
-			var phone = new Phone();
-			phone.Start(() => new BoardGames.App.App());
-			phone.WaitFor("Network connection failed");
-			phone.Send($"tap {phone.Number("StartBtn")}");
-			return phone;
-		}
+		static Phone start(int players, int seed, bool autoPlay = false) => TestApp.StartLocalGame(
+			$"\"player_name\":\"Hu\",\"game_name\":\"queens\",\"players_count\":\"{players}\",\"debug\":\"{!autoPlay}\",\"auto_play\":\"{autoPlay}\"", seed);
 
 		static Seen read(Phone phone, string screen)
 		{

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using TextDevice;
@@ -15,22 +13,8 @@ namespace BoardGames.Tests
 	/// </summary>
 	public class SaboteurPageTests
 	{
-		static Phone startLocalGame(string game, int players, int seed)
-		{
-			var path = Path.Combine(Path.GetTempPath(), "boardgames-" + Guid.NewGuid() + ".json");
-			Environment.SetEnvironmentVariable("BOARDGAMES_SETTINGS", path);
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			var address = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			File.WriteAllText(path, $"{{\"player_name\":\"Ann\",\"game_name\":\"{game}\",\"players_count\":\"{players}\",\"net_address\":\"{address}\",\"debug\":\"True\"}}");
-			Extensions.Rnd = new Random(seed);
-			var phone = new Phone();
-			phone.Start(() => new BoardGames.App.App());
-			phone.WaitFor("Network connection failed");
-			phone.Send($"tap {phone.Number("StartBtn")}");
-			return phone;
-		}
+		static Phone startLocalGame(string game, int players, int seed) => TestApp.StartLocalGame(
+			$"\"player_name\":\"Ann\",\"game_name\":\"{game}\",\"players_count\":\"{players}\",\"debug\":\"True\"", seed);
 
 		static string tap(Phone phone, string target, string waitFor)
 		{

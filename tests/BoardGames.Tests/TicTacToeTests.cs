@@ -101,15 +101,9 @@ namespace BoardGames.Tests
         [InlineData("crosses", "Cross Cross")]
         public void LocalRoundIsPlayedThroughThePage(string game, string marks)
         {
-            var path = Path.Combine(Path.GetTempPath(), "boardgames-" + Guid.NewGuid() + ".json");
-            Environment.SetEnvironmentVariable("BOARDGAMES_SETTINGS", path);
-            File.WriteAllText(path, $"{{\"player_name\":\"Tom\",\"game_name\":\"{game}\",\"net_address\":\"http://127.0.0.1:1\"}}");
-            var phone = new Phone();
-            phone.Start(() => new BoardGames.App.App());
+            var phone = TestApp.StartLocalGame($"\"player_name\":\"Tom\",\"game_name\":\"{game}\"");
             try
             {
-                phone.WaitFor("Network connection failed");
-                phone.Send($"tap {phone.Number("StartBtn")}");
                 var screen = phone.WaitFor("TicTacToeTable");
                 var hands = screen.Substring(0, screen.IndexOf("TicTacToeTable"));
                 Assert.Equal(marks, string.Join(" ", Regex.Matches(hands, @"Card=(\w+)").Select(m => m.Groups[1].Value).OrderBy(m => m)));

@@ -211,16 +211,9 @@ namespace BoardGames.Tests
 		[Fact]
 		public void LocalRoundIsPlayedThroughThePage()
 		{
-			var path = Path.Combine(Path.GetTempPath(), "boardgames-" + Guid.NewGuid() + ".json");
-			Environment.SetEnvironmentVariable("BOARDGAMES_SETTINGS", path);
-			File.WriteAllText(path, "{\"player_name\":\"Ann\",\"game_name\":\"uno\",\"debug\":\"True\",\"net_address\":\"http://127.0.0.1:1\"}");
-			Extensions.Rnd = new Random(8);
-			var phone = new Phone();
-			phone.Start(() => new BoardGames.App.App());
+			var phone = TestApp.StartLocalGame("\"player_name\":\"Ann\",\"game_name\":\"uno\",\"debug\":\"True\"", 8);
 			try
 			{
-				phone.WaitFor("Network connection failed");
-				phone.Send($"tap {phone.Number("StartBtn")}");
 				var screen = phone.WaitFor("UnoTable");
 				bool took = false, refused = false;
 				var played = 0;
