@@ -52,8 +52,22 @@ namespace UNO.Logic
 			cardTaken = false;
 			UnoRuleViolated = false;
 			AttackingCardsCount = 0;
-			// Set after the opening draws, so those draws use the base constructor's value of 6.
-			MinReshuffleCards = 1;
+			MinReshuffleCards = maxCardsTurnCanDraw;
+		}
+
+		/// <summary>
+		/// The most cards the current player's turn can draw: the pending attack, two for a missed
+		/// or false UNO call, and the attack of +2 or +4 cards that empty the hand, which the next
+		/// player takes in the same turn. GetNewState reshuffles before the turn when the deck
+		/// holds fewer.
+		/// </summary>
+		private int maxCardsTurnCanDraw
+		{
+			get
+			{
+				return AttackingCardsCount + 2 + CurrentHand.Sum((card) =>
+					card.Value == CardValue.PlusTwo ? 2 : card.Value == CardValue.ChooseColorPlusFour ? 4 : 0);
+			}
 		}
 
 		public new Hand<Deck.Card> CurrentHand
@@ -167,6 +181,12 @@ namespace UNO.Logic
 		}
 
 		public override void MakeTurn(ITurn turn)
+		{
+			makeTurn(turn);
+			MinReshuffleCards = maxCardsTurnCanDraw;
+		}
+
+		private void makeTurn(ITurn turn)
 		{
 			CurrentTurn = turn as Turn;
 			TraceExt.WriteLine($"Turn={CurrentTurn}. Player {currentHandIndex}. Attacking cards - {AttackingCardsCount}");

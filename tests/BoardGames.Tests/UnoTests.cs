@@ -155,6 +155,32 @@ namespace BoardGames.Tests
 			Assert.Equal((0, -(50 + 20 + 9 + 0 + 5 + 3 + 4)), (logic.GetPlayerScore(1), logic.GetPlayerScore(2)));
 		}
 
+		/// <summary>
+		/// The engine asks for the new state before every turn; a deck nearly used up is reshuffled
+		/// then if the turn can draw more than it holds: a +2 taken, two cards for a missed UNO
+		/// call, a winning hand of +2 cards that the next player takes at once.
+		/// </summary>
+		[Fact]
+		public void DeckIsReshuffledBeforeATurnThatCanDrawMoreThanItHolds()
+		{
+			const string first = "Red-V1 Red-V2 Red-V3 Red-V4 Red-V6 Red-V7 ";
+			foreach (var (cards, turn1, turn2, count, drawn) in new[]
+			{
+				("Red-PlusTwo Red-V2 Red-V3 Red-V4 Red-V6 Red-V7 Blue-V1 Blue-V2 Blue-V3 Blue-V4 Blue-V6 Blue-V7 Red-V5 Green-V1", "Red-PlusTwo", null, 0, 2),
+				(first + "Red-V3 Red-V3 Red-V3 Red-V3 Red-V3 Blue-V6 Red-V5 Green-V1", "Red-V1", "Red-V3", 5, 2),
+				(first + "Red-PlusTwo Red-PlusTwo Red-PlusTwo Red-PlusTwo Red-PlusTwo Red-PlusTwo Red-V5 " + Deck8 + " Green-V3 Green-V4 Green-V5", "Red-V1", "Red-PlusTwo", 6, 12),
+			})
+			{
+				var logic = deal(2, cards);
+				logic.MakeTurn(play(turn1));
+				Assert.NotNull(logic.GetNewState());
+				var deck = logic.CardsInDeck;
+				logic.MakeTurn(turn2 == null ? logic.GetSkipTurn() : play(turn2, count));
+				// The turn drew the whole reshuffled deck.
+				Assert.Equal((drawn, 0), (deck, logic.CardsInDeck));
+			}
+		}
+
 		[Fact]
 		public void DeckAndTurnsSurviveTheirStringForm()
 		{
