@@ -318,6 +318,11 @@ namespace BoardGames.UI
 
         public virtual void OnNewRound()
         {
+            if (engine == null)
+            {
+                return;
+            }
+
             // Wipe out all content of the row and column for all hands
             // Leaving table as delayed animation may need it
             clearHandViews();
@@ -537,8 +542,9 @@ namespace BoardGames.UI
                     engine.Cancel();
                 }
 
-                // With engine null, BeforeTurn, AfterTurn, OnFinishGame, OnFinishRound and
-                // updateRoundNumberInUI return early from now on.
+                // With engine null, OnNewRound, BeforeTurn, AfterTurn, OnFinishGame, OnFinishRound,
+                // updateRoundNumberInUI and hiliteRecordsBtn return early from now on, and so do
+                // the game pages' OnNewRound and AfterTurn overrides.
                 engine = null;
                 turnsQueue = null;
             }
@@ -772,6 +778,11 @@ namespace BoardGames.UI
 
         private void hiliteRecordsBtn(Dictionary<string, GameRecord> records)
         {
+            if (engine == null)
+            {
+                return;
+            }
+
             // Gold marks that this game's ID appears among the returned records.
             if (records.Values.Any(record => record.GameID == engine.Settings.ID))
             {

@@ -86,6 +86,11 @@ namespace Saboteur.UI
 		public override void OnNewRound()
 		{
 			base.OnNewRound();
+			if (Logic == null)
+			{
+				return;
+			}
+
 			foreach (BoardGames.GameSettings.Player player in Settings.Players)
 			{
 				HandView handView = HandViewByID(player.ID);

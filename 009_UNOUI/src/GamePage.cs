@@ -94,6 +94,9 @@ namespace UNO.UI
 		{
 			base.AfterTurn(turn);
 
+			if (Logic == null)
+				return;
+
 			if (Logic.UnoRuleViolated)
 			{
 				HandViewByID(turn.UserID).ShowInfo("UNO! +2");

@@ -38,6 +38,9 @@ namespace TicTacToe.UI
         {
             base.OnNewRound();
 
+            if (Logic == null)
+                return;
+
             foreach (var player in Settings.Players)
             {
                 HandViewByID(player.ID).CardsList.ShowAllCards();

@@ -247,6 +247,26 @@ namespace BoardGames.Tests
 			Assert.Equal("Ann", bobDevice.Engine.Settings.FinishUserName);
 		}
 
+		[Theory]
+		[InlineData("uno")]
+		[InlineData("saboteur")]
+		[InlineData("TicTacToe")]
+		public void HooksPostedBeforeANetworkGamePageWasLeftDoNothing(string game)
+		{
+			startApp(game, 2);
+			connected();
+			tap("StartBtn", "Round #1");
+			var page = (IEngineState)((Xamarin.Forms.NavigationPage)phone.App.MainPage).CurrentPage;
+			phone.Send("back");
+			phone.WaitFor("=== MainPage ===");
+			// What the engine posted before the page left it runs after (the turn is not read then).
+			phone.Loop.Send(_ =>
+			{
+				page.OnNewRound();
+				page.AfterTurn(null);
+			}, null);
+		}
+
 		[Fact]
 		public void RecordsFromTheMainPageAndAPlayedCloneOfARound()
 		{
