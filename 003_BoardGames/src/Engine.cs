@@ -104,8 +104,9 @@ namespace BoardGames
 		public void Finish()
 		{
 			TraceExt.WriteSignature();
-			lock (statusLock)
-				Settings.Status = GameStatus.Completed;
+			// Set without statusLock, as Cancel does: this runs on the main thread, and the worker
+			// holds statusLock while it waits for the main thread.
+			Settings.Status = GameStatus.Completed;
 			RunOnSeparateThread(() =>
 			{
 				setGameStatus(GameStatus.Completed);

@@ -53,7 +53,20 @@ namespace BoardGames.Tests
 		{
 			public Engine Engine;
 			public GameStatus? Finished;
-			public bool CanMakeNewTurn => true;
+			public bool LeaveWhenAsked;
+			public bool CanMakeNewTurn
+			{
+				get
+				{
+					// The user taps Back while the engine asks the page: the page finishes the game.
+					if (LeaveWhenAsked)
+					{
+						LeaveWhenAsked = false;
+						Engine.Finish();
+					}
+					return true;
+				}
+			}
 			public void OnStartingGame(Engine engine) => Engine = engine;
 			public void OnNewRound() { }
 			public void BeforeTurn(ITurn turn) { }
@@ -245,6 +258,20 @@ namespace BoardGames.Tests
 			phone.WaitFor("=== MainPage ===");
 			Assert.Equal((GameStatus.Completed, GameStatus.Completed), wait(() => (bobDevice.Finished, catDevice.Finished), done => done.Item1 != null && done.Item2 != null));
 			Assert.Equal("Ann", bobDevice.Engine.Settings.FinishUserName);
+		}
+
+		[Fact]
+		public void LeavingWhileTheEngineAsksThePageFinishesTheGame()
+		{
+			// The engine asks the page on the main thread while it holds its status lock.
+			RulesFactory.Register("TicTacToe", new Rules(TicTacToe.Logic.Logic.Mode.Naughts));
+			SynchronizationContext.SetSynchronizationContext(new MainContext());
+			var settings = new GameSettings(-1);
+			foreach (var (id, name) in new[] { (1, "Ann"), (2, "Lou") })
+				settings.Players.Add(new GameSettings.Player { ID = id, Name = name, AI = true });
+			var device = new Device { LeaveWhenAsked = true };
+			new Engine(settings, null, device, "TicTacToe").Start();
+			Assert.Equal(GameStatus.Completed, wait(() => device.Finished, finished => finished != null));
 		}
 
 		[Theory]
