@@ -60,7 +60,8 @@ namespace BoardGames
 
 		/// <summary>
 		/// Blocks until the posted delegate has run. Calling it from the main thread itself
-		/// deadlocks. If func throws, the event is never set and the caller waits forever.
+		/// deadlocks. If func throws, the exception goes on on the main thread and the caller gets
+		/// the default value.
 		/// </summary>
 		protected T RunOnMainThread<T>(Func<T> func)
 		{
@@ -68,8 +69,14 @@ namespace BoardGames
 			T result = default(T);
 			callerContext.Post(obj =>
 			{
-				result = func();
-				completed.Set();
+				try
+				{
+					result = func();
+				}
+				finally
+				{
+					completed.Set();
+				}
 			}, null);
 			completed.Wait();
 			return result;
