@@ -196,7 +196,9 @@ namespace BoardGames.UI
 
         private void CloneRoundBtn_Clicked(object sender, EventArgs e)
         {
-            gamesList.CloneRound(int.Parse(RoundIDEntry.Text), int.Parse(TurnsCountEntry.Text), newGameCreated);
+            // Without a number in both entries there is no round to clone, and the tap does nothing.
+            if (int.TryParse(RoundIDEntry.Text, out var roundID) && int.TryParse(TurnsCountEntry.Text, out var turnsCount))
+                gamesList.CloneRound(roundID, turnsCount, newGameCreated);
         }
 
         private void newGameCreated(GameSettings game)

@@ -324,7 +324,10 @@ namespace BoardGames.Tests
 
 			// Debug: the round cloned with its first two turns is a new game of the same players.
 			// Ann starts it and plays on after them; Bob's seat, with no device, is played by hers.
+			// Before both numbers are typed a tap on Clone round does nothing.
+			phone.Send($"tap {phone.Number("Clone round")}");
 			phone.Send($"type {phone.Number("Round ID")} {round.Id}");
+			phone.Send($"tap {phone.Number("Clone round")}");
 			phone.Send($"type {phone.Number("Turns")} 2");
 			phone.WaitFor("Entry: 2]");
 			tap("Clone round", "  Ann / Bob\n  [");
