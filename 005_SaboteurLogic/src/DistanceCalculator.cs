@@ -10,9 +10,10 @@ namespace Saboteur.Logic
     class DistanceCalculator
     {
         private Board board;
-        private int[,] distance = new int[Board.ColumnsCount, Board.RowsCount];
+        // The last index is the route: 0 for an empty cell or a card's Path1, 1 for its Path2.
+        private int[,,] distance = new int[Board.ColumnsCount, Board.RowsCount, 2];
         private int startColumn, startRow;
-        private List<(int, int)> processedCells = new List<(int, int)>();
+        private List<(int, int, int)> processedCells = new List<(int, int, int)>();
 
         public DistanceCalculator(Board board)
         {
@@ -22,7 +23,7 @@ namespace Saboteur.Logic
                 for (var row = 0; row < distance.GetLength(1); row++)
                 {
                     // int.MaxValue means not reached.
-                    distance[column, row] = int.MaxValue;
+                    distance[column, row, 0] = distance[column, row, 1] = int.MaxValue;
 
                     // If no entrance is found, the start stays at cell (0, 0).
                     if (CardValue.Enter.Equals(board.GetCell(column, row)))
@@ -32,24 +33,23 @@ namespace Saboteur.Logic
                     }
                 }
 
-            distance[startColumn, startRow] = 0;
+            distance[startColumn, startRow, 0] = 0;
         }
 
         public void Process()
         {
             var currentIndex = 0;
 
-            processedCells.Add((startColumn, startRow));
+            processedCells.Add((startColumn, startRow, 0));
 
             while (currentIndex < processedCells.Count)
             {
-                var (column, row) = processedCells[currentIndex];
-                var currentDistance = distance[column, row];
+                var (column, row, route) = processedCells[currentIndex];
+                var currentDistance = distance[column, row, route];
                 var cell = board.GetCell(column, row);
                 // A cell with no card counts as open on every side, so the walk can go on through
-                // empty cells.
-                var cellPath = cell?.Path1 ?? BoardPath.AllDeadEnds;
-                cellPath |= cell?.Path2 ?? 0;
+                // empty cells; on a card it goes on only along the route it came in by.
+                var cellPath = (route == 0 ? cell?.Path1 : cell?.Path2) ?? BoardPath.AllDeadEnds;
 
                 if (cellPath.HasFlag(BoardPath.Right))
                     setDistance(column + 1, row, currentDistance, BoardPath.Left);
@@ -67,7 +67,7 @@ namespace Saboteur.Logic
             }
         }
 
-        public int GetDistance(int column, int row) => distance[column, row];
+        public int GetDistance(int column, int row) => distance[column, row, 0];
 
         private void setDistance(int column, int row, int currentDistance, BoardPath requiredPath)
         {
@@ -81,27 +81,29 @@ namespace Saboteur.Logic
             {
                 // Empty cell: one more than the cell it was reached from; queued again only if the
                 // distance gets shorter.
-                if (currentDistance + 1 < distance[column, row])
+                if (currentDistance + 1 < distance[column, row, 0])
                 {
-                    processedCells.Add((column, row));
-                    distance[column, row] = currentDistance + 1;
+                    processedCells.Add((column, row, 0));
+                    distance[column, row, 0] = currentDistance + 1;
                 }
             }
             else if (processedCell.GetCardSuit() == CardSuit.Path && processedCell.MergedPath.HasFlag(requiredPath))
             {
                 // A connected path card takes the same distance, e.g. entrance 0, path card 0,
-                // next empty cell 1.
-                if (currentDistance < distance[column, row])
+                // next empty cell 1. Of two routes only the one with the side reached is walked, and
+                // a route with no centre is a dead end that stops the walk.
+                var route = processedCell.Path1.Value.HasFlag(requiredPath) ? 0 : 1;
+                if ((route == 0 ? processedCell.Path1 : processedCell.Path2).Value.HasFlag(BoardPath.Center) && currentDistance < distance[column, row, route])
                 {
-                    processedCells.Add((column, row));
-                    distance[column, row] = currentDistance;
+                    processedCells.Add((column, row, route));
+                    distance[column, row, route] = currentDistance;
                 }
             }
             else if (processedCell?.GetCardSuit() == CardSuit.Finish)
             {
                 // Finish cards record the distance but are never queued, so the walk stops at
                 // them.
-                distance[column, row] = Math.Min(distance[column, row], currentDistance);
+                distance[column, row, 0] = Math.Min(distance[column, row, 0], currentDistance);
             }
         }
     }

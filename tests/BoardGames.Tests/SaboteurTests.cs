@@ -92,6 +92,15 @@ namespace BoardGames.Tests
 			// A dead end blocks the row, so the walk goes round it.
 			board.SetCell(3, 6, new CardValue(BoardPath.Left | BoardPath.Right, null));
 			Assert.Equal(9, goldDistance());
+
+			// A card's two routes are walked apart, and a route with no centre stops the walk: the
+			// path on to the gold is reached only by the route it leaves from.
+			for (var column = 4; column < SaboteurLogic.FinishColumn; column++)
+				board.SetCell(column, 6, LRC);
+			board.SetCell(3, 6, new CardValue(BoardPath.Left | BoardPath.Bottom | BoardPath.Center, null, BoardPath.Top | BoardPath.Right | BoardPath.Center));
+			Assert.Equal(4, goldDistance());
+			board.SetCell(3, 6, new CardValue(BoardPath.Top | BoardPath.Bottom | BoardPath.Center, null, BoardPath.Left | BoardPath.Right));
+			Assert.Equal(9, goldDistance());
 		}
 
 		[Fact]
