@@ -19,9 +19,10 @@ namespace Saboteur.Logic
 
             var goldPosition = findGoldRows();
 
+            // Each player gets a copy of the rows, since a map narrows only its player's guess.
             foreach (var ( id, role) in playerIdRoles)
             {
-                players.Add( id, new Player( role, Instrument.All, goldPosition));
+                players.Add( id, new Player( role, Instrument.All, new List< int>( goldPosition)));
             }
         }
 
