@@ -334,13 +334,15 @@ namespace UNO.Logic
 		{
 			TraceExt.WriteLine($"CurrentHandIndex={currentHandIndex}. Attacking cards {AttackingCardsCount}");
 
-			// The player stays current after drawing and must still pass to end the turn.
+			// The player stays current after drawing and must still pass to end the turn; the
+			// cards taken count as the turn's draw, so that pass moves on.
 			for (int i = 0; i < AttackingCardsCount; ++i)
 			{
 				drawCard();
 			}
 
 			AttackingCardsCount = 0;
+			cardTaken = true;
 		}
 
 		/// <summary>

@@ -93,9 +93,9 @@ namespace BoardGames.Tests
 			logic.MakeTurn(play("Blue-PlusTwo"));
 			Assert.Equal((3, 4), (logic.CurrentHandID, logic.AttackingCardsCount));
 
-			// Taking the attack's cards leaves the player to move on.
+			// Taking the attack's cards leaves the player to move on, or to pass with no card more.
 			logic.MakeTurn(logic.GetSkipTurn());
-			Assert.Equal((3, false, 10), (logic.CurrentHandID, logic.IsUnderAttack, logic.GetHand(3).Length));
+			Assert.Equal((3, false, 10, 0), (logic.CurrentHandID, logic.IsUnderAttack, logic.GetHand(3).Length, logic.GetSkipTurn().CardsCount));
 
 			logic.MakeTurn(play("Yellow-ChooseColorPlusFour"));
 			Assert.Equal((1, 4), (logic.CurrentHandID, logic.AttackingCardsCount));
