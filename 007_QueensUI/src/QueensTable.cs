@@ -148,9 +148,9 @@ namespace Queens.UI
 				}
 			}
 
-			// This also runs before any grid exists; with no column definitions, indexing
-			// ColumnDefinitions would throw.
-			if (!isCurrentGridVertical())
+			// With no grid yet (the control is still no wider than a card) there are no columns to
+			// size.
+			if (ColumnDefinitions.Count > 0 && !isCurrentGridVertical())
 			{
 				// Wide enough for six cards: the four queen columns get exactly one card width
 				// each and the centre takes the rest, e.g. width 600 with cards 80 wide gives the
