@@ -651,9 +651,10 @@ namespace BoardGames.UI
 
             if (!hasFlashTimer)
             {
-                // Only one timer runs at a time. flashElement returns false once no element is
-                // flashing, which stops the timer and clears hasFlashTimer, so a later flash
-                // starts a fresh timer.
+                // Only one timer runs at a time, also when a second flash starts before the first
+                // tick. flashElement returns false once no element is flashing, which stops the
+                // timer and clears hasFlashTimer, so a later flash starts a fresh timer.
+                hasFlashTimer = true;
                 Device.StartTimer(TimeSpan.FromMilliseconds(250), flashElement);
             }
         }
@@ -667,8 +668,7 @@ namespace BoardGames.UI
                 flashingElement.Opacity = 1 - flashingElement.Opacity;
             }
 
-            // The timer's running state is tracked only here, from the callback's own return
-            // value.
+            // The timer goes on while an element is flashing.
             hasFlashTimer = (flashingElement != null);
 
             return hasFlashTimer;
