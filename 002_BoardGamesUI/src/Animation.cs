@@ -82,10 +82,9 @@ namespace BoardGames.UI
 
             if (IsEmpty())
             {
-                // The event fires before IsAllTurnsProcessed becomes true, so handlers still see
-                // it as false.
-                AllTurnsProcessed?.Invoke(this, null);
+                // Set before the event, so an animation that a handler adds leaves it false.
                 IsAllTurnsProcessed = true;
+                AllTurnsProcessed?.Invoke(this, null);
             }
             else
                 queue.First().Start();
