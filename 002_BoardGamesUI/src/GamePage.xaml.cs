@@ -235,6 +235,15 @@ namespace BoardGames.UI
             // A page serves one engine only, so this must be called once, with a non-null engine.
             Trace.Assert(engine == null && gameEngine != null);
 
+            // The user left the page while its game was starting: the page takes no engine, and a
+            // network game is cancelled, as leaving it later would.
+            if (!Navigation.NavigationStack.Contains(this))
+            {
+                if (gameEngine.IsNetworkGame)
+                    gameEngine.Cancel();
+                return;
+            }
+
             // Card size follows page height: one eighth of it, e.g. 100 for an 800-high page.
             Images.SetItemSize(Height / 8, 0.6343283582089553);
 
@@ -516,6 +525,12 @@ namespace BoardGames.UI
 
         private void ScoreBtn_Clicked(object sender, EventArgs e)
         {
+            // There are no scores before the game has started.
+            if (engine == null)
+            {
+                return;
+            }
+
             // Lets the trophy button show or hide the score panel at any time.
             showFinishRoundPanel(!FinishRoundPanel.IsVisible);
         }
@@ -527,8 +542,9 @@ namespace BoardGames.UI
             stopFlashing();
 
             // In a network game finish the network session if the round has a winner,
-            // otherwise cancel it
-            if (engine.IsNetworkGame && Navigation.NavigationStack.LastOrDefault() == this)
+            // otherwise cancel it. Before the game has started there is no engine yet, and
+            // OnStartingGame cancels it.
+            if (engine != null && engine.IsNetworkGame && Navigation.NavigationStack.LastOrDefault() == this)
             {
                 // The user tapped Back arrow. After a round's end the engine has dropped its
                 // logic, and the round-end panel shows the winner with the Next button.

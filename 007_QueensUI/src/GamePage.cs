@@ -29,6 +29,9 @@ namespace Queens.UI
         public override void OnStartingGame(Engine gameEngine)
         {
             base.OnStartingGame(gameEngine);
+            // The page was left before its game started.
+            if (Settings == null)
+                return;
 
             foreach (var player in Settings.Players)
             {

@@ -28,6 +28,9 @@ namespace Saboteur.UI
 		public override void OnStartingGame(BoardGames.Engine newEngine)
 		{
 			base.OnStartingGame(newEngine);
+			// The page was left before its game started.
+			if (Settings == null)
+				return;
 
 			TapGestureRecognizer handViewTapRecognizer = new TapGestureRecognizer();
 			handViewTapRecognizer.Tapped += HandTap_Tapped;

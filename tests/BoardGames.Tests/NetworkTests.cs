@@ -21,10 +21,17 @@ namespace BoardGames.Tests
 		WebApplication server;
 		string url;
 		Phone phone;
+		/// <summary>Holds the requests of a path until its task completes.</summary>
+		Func<string, Task> hold = path => Task.CompletedTask;
 
 		public async Task InitializeAsync()
 		{
 			server = GamesServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
+			server.Use(async (context, next) =>
+			{
+				await hold(context.Request.Path);
+				await next();
+			});
 			await server.StartAsync();
 			url = server.Urls.First();
 		}
@@ -272,6 +279,24 @@ namespace BoardGames.Tests
 			var device = new Device { LeaveWhenAsked = true };
 			new Engine(settings, null, device, "TicTacToe").Start();
 			Assert.Equal(GameStatus.Completed, wait(() => device.Finished, finished => finished != null));
+		}
+
+		[Fact]
+		public void LeavingAGameWhileItStartsCancelsIt()
+		{
+			startApp("queens", 2);
+			connected();
+			var client = new BoardGamesClient("queens", url);
+			var game = client.Execute(server => server.GetGames("queens")).Single();
+			// The server answers the start once the user has tapped the trophy and Back.
+			var answer = new TaskCompletionSource();
+			hold = path => path == "/api/v10/game/start" ? answer.Task : Task.CompletedTask;
+			tap("StartBtn", "Starting round");
+			phone.Send($"tap {phone.Number("ScoreBtn")}");
+			phone.Send("back");
+			phone.WaitFor("=== MainPage ===");
+			answer.SetResult();
+			wait(() => client.Execute(server => server.GetGameInfo(game.ID)).Status, status => status == GameStatus.Canceled);
 		}
 
 		[Theory]
