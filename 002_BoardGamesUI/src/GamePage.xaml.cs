@@ -827,12 +827,18 @@ namespace BoardGames.UI
             showStartingRoundPanel(true);
 
             // Same as above: the engine cannot start turns until the next round builds its queue.
+            var lastTurnQueue = turnsQueue;
             turnsQueue = null;
 
             clearHandViews();
 
-            // The new round arrives through OnNewRound, which hides the starting banner again.
-            engine.ContinueGame();
+            // The new round arrives through OnNewRound, which hides the starting banner again. As
+            // in OnFinishRound, it waits for the last turn's animations, which use the hands it
+            // refreshes.
+            if (lastTurnQueue == null || lastTurnQueue.IsAllTurnsProcessed)
+                engine.ContinueGame();
+            else
+                lastTurnQueue.AllTurnsProcessed += (s, args) => engine?.ContinueGame();
         }
 
         private void showRecordsPage(Dictionary<string, GameRecord> records)
