@@ -412,9 +412,15 @@ namespace BoardGames
 			GameSettings settings;
 			using (new PerformanceCounterFunc("UpdateGame"))
 				settings = Client.Execute((server) => { return server.GetGameInfo(Settings.ID); });
-			// Replaced wholesale, so references to the old Settings taken earlier go stale.
+			// Replaced wholesale, so references to the old Settings taken earlier go stale. A
+			// status that Cancel or Finish set here stays until the server has it too, so the loop
+			// still ends.
 			lock (statusLock)
+			{
+				if (Settings.IsFinished() && !settings.IsFinished())
+					settings.Status = Settings.Status;
 				Settings = settings;
+			}
 		}
 
 		static int lastLocalRountId = -1;
