@@ -195,6 +195,26 @@ namespace BoardGames.Tests
 		}
 
 		[Fact]
+		public void NextGameRightAfterTheRoundEndsWaitsForItsAnimations()
+		{
+			// Not in debug mode, so turns are animated: the round's last turn still moves its cards when Hu
+			// taps Next game.
+			var phone = TestApp.StartLocalGame("\"player_name\":\"Hu\",\"game_name\":\"queens\",\"players_count\":\"2\",\"debug\":\"False\",\"auto_play\":\"False\"", 5);
+			try
+			{
+				var seen = read(phone, until(phone, screen => screen.Contains("Hu (bg ")));
+				while (!seen.Text.Contains(" won round #1"))
+					(seen, _) = play(phone, seen);
+				phone.Send($"tap {phone.Number("Next game")}");
+				until(phone, screen => screen.Contains("Round #2") && screen.Contains("Hu (bg "));
+			}
+			finally
+			{
+				phone.Quit();
+			}
+		}
+
+		[Fact]
 		public void QueensPageMovesWhereTheyCanFail()
 		{
 			var phone = start(2, 2);
