@@ -60,8 +60,8 @@ namespace BoardGames
 
 		/// <summary>
 		/// Blocks until the posted delegate has run. Calling it from the main thread itself
-		/// deadlocks. If func throws, the exception goes on on the main thread and the caller gets
-		/// the default value.
+		/// deadlocks. If func throws, the exception is raised on the main thread and the caller
+		/// gets the default value.
 		/// </summary>
 		protected T RunOnMainThread<T>(Func<T> func)
 		{
