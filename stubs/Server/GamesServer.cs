@@ -1,4 +1,4 @@
-// Plain in-memory stand-in for the games server: API v10 as 003_BoardGames/src/IBoardGamesServer.cs
+// Plain in-memory stand-in for the games server: API v10 as BoardGames/src/IBoardGamesServer.cs
 // declares it, in the wire form the app's Refit client sends (values in the query, complex values
 // and lists as the JSON body, all through Newtonsoft.Json). No game rules and nothing kept on disk:
 // turns are stored as their JSON fields, and everything is lost when the process stops.

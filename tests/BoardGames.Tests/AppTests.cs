@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BoardGames.Tests
 {
-	/// <summary>App started as the start program (012_BoardGamesHead) starts it, used through the text screen.</summary>
+	/// <summary>App started as the start program (BoardGames.Head) starts it, used through the text screen.</summary>
 	public class AppTests
 	{
 		static (Phone, StringWriter) start(OSAppTheme theme = OSAppTheme.Light)
