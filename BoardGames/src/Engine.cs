@@ -176,7 +176,7 @@ namespace BoardGames
 				{
 					StartingUserID = StartHandID,
 					InitialCards = Rules.GetInitialDeck(Players.Count).ToStringList(),
-					Id = lastLocalRountId--
+					Id = lastLocalRoundId--
 				};
 
 				Thread.Sleep(100);	// let user make a turn               
@@ -423,6 +423,6 @@ namespace BoardGames
 			}
 		}
 
-		static int lastLocalRountId = -1;
+		static int lastLocalRoundId = -1;
 	}
 }
