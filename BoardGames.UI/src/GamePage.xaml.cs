@@ -248,7 +248,7 @@ namespace BoardGames.UI
             Images.SetItemSize(Height / 8, 0.6343283582089553);
 
             engine = gameEngine;
-            engine.ErrorOccured += (object sender, Exception ex) => { Engine_OnError(ex); };
+            engine.ErrorOccurred += (object sender, Exception ex) => { Engine_OnError(ex); };
 
             int n = engine.Players.Count;
             hands = new HandView[n];

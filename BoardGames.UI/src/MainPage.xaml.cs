@@ -237,12 +237,12 @@ namespace BoardGames.UI
             gamesList = new GamesList(appSettings);
 
             // A late error of a list since replaced, disposed or switched to local mode is dropped.
-            gamesList.ErrorOccured += delegate (object sender, Exception ex) { if (sender == gamesList && gamesList.Connected) NetGamesList_ErrorOccured(ex); };
+            gamesList.ErrorOccurred += delegate (object sender, Exception ex) { if (sender == gamesList && gamesList.Connected) NetGamesList_ErrorOccured(ex); };
             gamesList.ListUpdated += delegate (object sender, EventArgs args) { NetGamesList_Updated(); };
 
             setConnectingUIState(true);
 
-            // The UI stays in the connecting state until ListUpdated or ErrorOccured arrives.
+            // The UI stays in the connecting state until ListUpdated or ErrorOccurred arrives.
             prevStatus = GameStatus.Completed;
         }
 

@@ -5,7 +5,7 @@ namespace BoardGames
 {
 	public class ThreadRunner
 	{
-		public event EventHandler<Exception> ErrorOccured;
+		public event EventHandler<Exception> ErrorOccurred;
 
 		SynchronizationContext callerContext;
 
@@ -35,7 +35,7 @@ namespace BoardGames
 					// bring up a prompt, depending on the platform.
 					System.Diagnostics.Debugger.Break();
 					RunOnMainThread(() => {
- 						ErrorOccured?.Invoke(this, ex);
+ 						ErrorOccurred?.Invoke(this, ex);
 					});
 				}
 			});
