@@ -95,14 +95,14 @@ namespace BoardGames
 				settings = games.Find(gm => gm.ID == gameId);
 			}
 			var humanPlayer = settings.PlayerWithName(appSettings.PlayerName);
-			var ei = new Engine(settings, settings.ID > 0 ? Client : null, state, appSettings.GameName)
+			var engine = new Engine(settings, settings.ID > 0 ? Client : null, state, appSettings.GameName)
 			{
 				AutoPlay = appSettings.AutoPlay,
 				AllowAnyCardPlay = appSettings.AllowAnyCardPlay,
 				DebugEnabled = appSettings.DebugEnabled,
 				HumanPlayerID = humanPlayer?.ID
 			};
-			ei.Start();
+			engine.Start();
 		}
 
 		public void CloneRound(int roundId, int turnsCount, Action<GameSettings> newGameCreated)
