@@ -47,7 +47,7 @@ namespace BoardGames
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-			return (System.Collections.IEnumerator)hand.GetEnumerator();
+			return hand.GetEnumerator();
 		}
 
 		IList<string> IHand.GetCards()
