@@ -361,12 +361,12 @@ namespace BoardGames.UI
                 // is.
                 hands[i].CardsList.ShowCardValue = !engine.HumanPlayerID.HasValue || engine.Players[i].ID == engine.HumanPlayerID;
                 hands[i].Refresh(Logic.GetHand(engine.Players[i].ID));
-                hands[i].SetHighlited(false);
+                hands[i].SetHighlighted(false);
             }
 
             updateTable();
             // indexByID returns -1 for an unknown ID, and indexing with it throws.
-            hands[indexByID(Logic.CurrentHandID)].SetHighlited(true);
+            hands[indexByID(Logic.CurrentHandID)].SetHighlighted(true);
         }
 
         // Called by the Engine before going to the next state
@@ -712,11 +712,11 @@ namespace BoardGames.UI
             for (int i = 0; i < hands.Length; i++)
             {
                 hands[i].Refresh(Logic.GetHand(engine.Players[i].ID));
-                hands[i].SetHighlited(false);
+                hands[i].SetHighlighted(false);
             }
 
             // Hands are unhighlighted first so only the current player stays marked.
-            CurrentHandView?.SetHighlited(true);
+            CurrentHandView?.SetHighlighted(true);
         }
 
         /// <summary>

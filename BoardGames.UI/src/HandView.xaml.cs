@@ -34,7 +34,7 @@ namespace BoardGames.UI
                 ScrollOrientation.Horizontal : ScrollOrientation.Vertical;
         }
 
-        public void SetHighlited(bool highlight)
+        public void SetHighlighted(bool highlight)
         {
             // Throws if the application resources lack "CurrentPlayerColor".
             PlayerName.BackgroundColor = highlight ? (Color)Application.Current.Resources["CurrentPlayerColor"] : Color.Transparent;
