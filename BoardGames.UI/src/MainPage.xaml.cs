@@ -237,7 +237,7 @@ namespace BoardGames.UI
             gamesList = new GamesList(appSettings);
 
             // A late error of a list since replaced, disposed or switched to local mode is dropped.
-            gamesList.ErrorOccured += delegate (object sender, Exception ex) { if (sender == gamesList && gamesList.Connected) NetGamesList_ErrorOccured(ex); };
+            gamesList.ErrorOccured += delegate (object sender, Exception ex) { if (sender == gamesList && gamesList.Connected) NetGamesList_ErrorOccurred(ex); };
             gamesList.ListUpdated += delegate (object sender, EventArgs args) { NetGamesList_Updated(); };
 
             setConnectingUIState(true);
@@ -291,7 +291,7 @@ namespace BoardGames.UI
             prevStatus = currentGame() == null ? GameStatus.Completed : currentGame().Status;
         }
 
-        private void NetGamesList_ErrorOccured(Exception e)
+        private void NetGamesList_ErrorOccurred(Exception e)
         {
             switchToLocalMode();
             ConnectErrText.Text = "Network connection failed: " + e.Message;
