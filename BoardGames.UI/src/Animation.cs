@@ -59,12 +59,12 @@ namespace BoardGames.UI
         /// Only the first animation is started here; later ones are started as each previous one
         /// finishes.
         /// </summary>
-        public void Add(IAnimation turnView)
+        public void Add(IAnimation animation)
         {
             IsAllTurnsProcessed = false;
 
-            queue.Add(turnView);
-            turnView.AnimationFinished += TurnView_AnimationFinished;
+            queue.Add(animation);
+            animation.AnimationFinished += Animation_AnimationFinished;
 
             // if it's a first we need to start it
             if(queue.Count == 1)
@@ -90,7 +90,7 @@ namespace BoardGames.UI
                 queue.First().Start();
         }
 
-        private void TurnView_AnimationFinished(object sender, EventArgs args)
+        private void Animation_AnimationFinished(object sender, EventArgs args)
         {
             // Finish events are expected only from the head of the queue, since only it has been
             // started.
