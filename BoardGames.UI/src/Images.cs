@@ -7,7 +7,7 @@ namespace BoardGames.UI
 {
     public static class Images
     {
-        static SortedDictionary<string, ImageSource> instance = new SortedDictionary<string, ImageSource>();
+        static SortedDictionary<string, ImageSource> resources = new SortedDictionary<string, ImageSource>();
         public static string BackResourceName = null;
         public static double Height { get; private set; } = 0;
         /// <summary>
@@ -35,7 +35,7 @@ namespace BoardGames.UI
         public static double WidthFromHeight(double height) => height * WidthHeightRatio;
 
         public static ImageSource GetEmpty() => GetResource("empty");
-        public static ImageSource GetResource(string key) => instance[key];
+        public static ImageSource GetResource(string key) => resources[key];
 
         /// <summary>
         /// Height starts at 0, so Width stays 0 until this is called; omitting the ratio restores
@@ -69,7 +69,7 @@ namespace BoardGames.UI
             var modeName = Application.Current.RequestedTheme == OSAppTheme.Dark && isResourceExists(name + "-dm", assemblyType) ?
                 name + "-dm" : name;
 
-            instance[key] = ImageSource.FromResource(getResourceName(modeName, assemblyType), assemblyType);
+            resources[key] = ImageSource.FromResource(getResourceName(modeName, assemblyType), assemblyType);
         }
 
     }

@@ -20,7 +20,7 @@ namespace BoardGames.Tests
 			TicTacToe.UI.Images.Start();
 			UNO.UI.Images.Start();
 			var registry = (IDictionary<string, ImageSource>)typeof(BoardGames.UI.Images)
-				.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				.GetField("resources", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			Assert.All(registry, pair => Assert.NotNull(((StreamImageSource)pair.Value).Stream(CancellationToken.None).Result));
 
 			// Every card the games' logic can show finds its image.
