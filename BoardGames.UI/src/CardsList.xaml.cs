@@ -201,7 +201,7 @@ namespace BoardGames.UI
 			{
 				return selection;
 			}
-			selection = Cards.Children.Where(vw => (vw as CardView) is CardView cardView && (card?.Equals(cardView?.Card) ?? false));
+			selection = Cards.Children.Where(vw => vw is CardView cardView && (card?.Equals(cardView.Card) ?? false));
 			return selection;
 		}
 
