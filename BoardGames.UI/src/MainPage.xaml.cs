@@ -222,8 +222,8 @@ namespace BoardGames.UI
             gamesList.SwitchToLocalMode();
             // Local mode selects the first game, so GetGames() must not be empty after the switch.
             selectedGameID = gamesList.GetGames().First().ID;
-            // Resetting to Over keeps isAutoStartGame false until a LookingForPlayers status is
-            // seen again.
+            // Resetting to Completed keeps isAutoStartGame false until a Waiting status is seen
+            // again.
             prevStatus = GameStatus.Completed;
             setConnectingUIState(false);
             fillGames();
@@ -253,8 +253,8 @@ namespace BoardGames.UI
         }
 
         /// <summary>
-        /// True only on the update where the selected game moves from LookingForPlayers to Playing
-        /// or Started, so the game page opens once per start.
+        /// True only on the update where the selected game moves from Waiting to RoundInProgress
+        /// or Starting, so the game page opens once per start.
         /// </summary>
         private bool isAutoStartGame()
         {
