@@ -222,8 +222,8 @@ namespace BoardGames.UI
             gamesList.SwitchToLocalMode();
             // Local mode selects the first game, so GetGames() must not be empty after the switch.
             selectedGameID = gamesList.GetGames().First().ID;
-            // Resetting to Over keeps isAutoStartGame false until a LookingForPlayers status is
-            // seen again.
+            // Resetting to Completed keeps isAutoStartGame false until a Waiting status is seen
+            // again.
             prevStatus = GameStatus.Completed;
             setConnectingUIState(false);
             fillGames();
@@ -237,7 +237,7 @@ namespace BoardGames.UI
             gamesList = new GamesList(appSettings);
 
             // A late error of a list since replaced, disposed or switched to local mode is dropped.
-            gamesList.ErrorOccurred += delegate (object sender, Exception ex) { if (sender == gamesList && gamesList.Connected) NetGamesList_ErrorOccured(ex); };
+            gamesList.ErrorOccurred += delegate (object sender, Exception ex) { if (sender == gamesList && gamesList.Connected) NetGamesList_ErrorOccurred(ex); };
             gamesList.ListUpdated += delegate (object sender, EventArgs args) { NetGamesList_Updated(); };
 
             setConnectingUIState(true);
@@ -253,8 +253,8 @@ namespace BoardGames.UI
         }
 
         /// <summary>
-        /// True only on the update where the selected game moves from LookingForPlayers to Playing
-        /// or Started, so the game page opens once per start.
+        /// True only on the update where the selected game moves from Waiting to RoundInProgress
+        /// or Starting, so the game page opens once per start.
         /// </summary>
         private bool isAutoStartGame()
         {
@@ -291,7 +291,7 @@ namespace BoardGames.UI
             prevStatus = currentGame() == null ? GameStatus.Completed : currentGame().Status;
         }
 
-        private void NetGamesList_ErrorOccured(Exception e)
+        private void NetGamesList_ErrorOccurred(Exception e)
         {
             switchToLocalMode();
             ConnectErrText.Text = "Network connection failed: " + e.Message;
