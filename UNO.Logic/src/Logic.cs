@@ -160,7 +160,7 @@ namespace UNO.Logic
 		/// </summary>
 		private static int handScore(Hand<Deck.Card> hand)
 		{
-			return hand.Sum((card) => -valueScore[(card as Deck.Card).Value]);
+			return hand.Sum((card) => -valueScore[card.Value]);
 		}
 
 		/// <summary>
