@@ -37,7 +37,7 @@ namespace UNO.Logic
 		/// to the used pile.
 		/// </summary>
 		public Logic(GameSettings settings, Round round)
-			: base(settings, round, 6/*MinReshuffleCards*/)
+			: base(settings, round, 6/*cardsInHand*/)
 		{
 			CurrentCard = Deck.DrawCard();
 
