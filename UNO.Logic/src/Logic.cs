@@ -37,7 +37,7 @@ namespace UNO.Logic
 		/// to the used pile.
 		/// </summary>
 		public Logic(GameSettings settings, Round round)
-			: base(settings, round, 6/*MinReshuffleCards*/)
+			: base(settings, round, 6/*cardsInHand*/)
 		{
 			CurrentCard = Deck.DrawCard();
 
@@ -160,7 +160,7 @@ namespace UNO.Logic
 		/// </summary>
 		private static int handScore(Hand<Deck.Card> hand)
 		{
-			return hand.Sum((card) => -valueScore[(card as Deck.Card).Value]);
+			return hand.Sum((card) => -valueScore[card.Value]);
 		}
 
 		/// <summary>
