@@ -16,7 +16,7 @@ namespace Saboteur.Logic
         public Logic(GameSettings settings, Round round, RulesMode mode) : base( settings, round, 6)
         {
             board = new Board();
-            finishColumnDistance = new int[13];
+            finishColumnDistance = new int[Board.RowsCount];
 
             board.SetCell(0, 6, CardValue.Enter);
             board.SetCell(FinishColumn, 4, Deck.FinishCard(0));
@@ -25,7 +25,7 @@ namespace Saboteur.Logic
 
             // The gold row is found by scanning the finish column after the finish cards are
             // placed, so this must follow the SetCell calls.
-            for ( int row = 0; row < 13; ++row)
+            for ( int row = 0; row < Board.RowsCount; ++row)
             {
                 finishColumnDistance[row] = int.MaxValue;
                 if (board.GetCell(FinishColumn, row)?.PathItem == BoardPathItem.Gold)
@@ -130,7 +130,7 @@ namespace Saboteur.Logic
             var dc = new DistanceCalculator( board);
             dc.Process();
 
-            for (int i = 0; i < 13; ++i)
+            for (int i = 0; i < Board.RowsCount; ++i)
             {
                 finishColumnDistance[ i] = dc.GetDistance( FinishColumn, i);
                 // A finish cell at distance 0 is reached and its card shown, so no player still

@@ -53,7 +53,7 @@ namespace Saboteur.Logic
         {
             var result = new List<int>();
 
-            for ( int row = 0; row < 13; ++row)
+            for ( int row = 0; row < Board.RowsCount; ++row)
             {
                 if (board.GetCell( Logic.FinishColumn, row)?.GetCardSuit() == CardSuit.Finish)
                     result.Add( row);
@@ -374,8 +374,8 @@ namespace Saboteur.Logic
                 return;
 
             // Place a card on any not used position.
-            for (int startColumn = 0; startColumn < 13; ++startColumn)
-                for (int startRow = 0; startRow < 13; ++startRow)
+            for (int startColumn = 0; startColumn < Board.ColumnsCount; ++startColumn)
+                for (int startRow = 0; startRow < Board.RowsCount; ++startRow)
                 {
                     {
                         var turn = new Turn(userId, card, startColumn, startRow, false);
