@@ -39,7 +39,7 @@ namespace Saboteur.Logic
 			var left = column > 0 ? pathCard(column - 1, row) : null;
 			var top = row > 0 ? pathCard(column, row - 1) : null;
 			var right = column + 1 < ColumnsCount ? pathCard(column + 1, row) : null;
-			var bottom = row + 1 < ColumnsCount ? pathCard(column, row + 1) : null;
+			var bottom = row + 1 < RowsCount ? pathCard(column, row + 1) : null;
 
 			return (left, top, right, bottom);
 		}
