@@ -37,22 +37,22 @@ namespace Saboteur.Logic
 		/// </summary>
 		public static BoardPath Rotate(this BoardPath value)
 		{
-			var left = BoardPath.NoPath;
+			var rotated = BoardPath.NoPath;
 
 			if (value.HasFlag(BoardPath.Left))
-				left |= BoardPath.Right;
+				rotated |= BoardPath.Right;
 
 			if (value.HasFlag(BoardPath.Right))
-				left |= BoardPath.Left;
+				rotated |= BoardPath.Left;
 
 			if (value.HasFlag(BoardPath.Top))
-				left |= BoardPath.Bottom;
+				rotated |= BoardPath.Bottom;
 
 			if (value.HasFlag(BoardPath.Bottom))
-				left |= BoardPath.Top;
+				rotated |= BoardPath.Top;
 
 			// The four side flags are cleared before the swapped ones are put in.
-			return (value & ~(BoardPath.Left | BoardPath.Top | BoardPath.Right | BoardPath.Bottom)) | left;
+			return (value & ~(BoardPath.Left | BoardPath.Top | BoardPath.Right | BoardPath.Bottom)) | rotated;
 		}
 
         public static int InstrumentsCount(this Instrument value)
