@@ -41,9 +41,9 @@ namespace Saboteur.Logic
                 var rows = new List< int>();
                 rows.AddRange( players[ id].PossibleFinishRows);
 
-                var ip = new Player( players[id].Role, players[id].Instruments, rows);
+                var player = new Player( players[id].Role, players[id].Instruments, rows);
 
-                newAi.players.Add( id, ip);
+                newAi.players.Add( id, player);
             }
 
             return newAi;
@@ -84,8 +84,8 @@ namespace Saboteur.Logic
 
         public void RemovePossibleFinishRow( int row)
         {
-            foreach (var ip in players.Values)
-                ip.PossibleFinishRows.Remove( row);
+            foreach (var player in players.Values)
+                player.PossibleFinishRows.Remove( row);
         }
 
         public bool CanMakeTurn( Turn turn)
@@ -173,10 +173,10 @@ namespace Saboteur.Logic
                         switch (cell.PathItem)
                         {
                             case BoardPathItem.Gold:
-                                var ip = players[turn.UserID];
+                                var player = players[turn.UserID];
                                 // A map that shows gold fixes this player's guess to that row
                                 // only.
-                                ip.PossibleFinishRows = new List< int>() {turn.Row};
+                                player.PossibleFinishRows = new List< int>() {turn.Row};
                                 break;
 
                             case BoardPathItem.Rocks:
