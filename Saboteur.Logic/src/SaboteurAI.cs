@@ -257,7 +257,7 @@ namespace Saboteur.Logic
             var markBefore = getMark( userId);
             // A saboteur whose mark is above 450 (roughly 4.5 steps from the gold) skips board and
             // tool moves and only discards or plays maps.
-            var shouldIgnoreMaps = role == Role.Saboteur && markBefore > 450;
+            var shouldOnlyDiscardOrMap = role == Role.Saboteur && markBefore > 450;
 
             foreach (var turn in turns)
             {
@@ -269,7 +269,7 @@ namespace Saboteur.Logic
 
                 var mark = ai.getMark(userId) + getTurnMarkAddition( role, turn);
 
-                var shouldIgnore = shouldIgnoreMaps && ( turn.Row != -1 || turn.TargetUserID != -1) && turn.Card.Action != BoardAction.Map;
+                var shouldIgnore = shouldOnlyDiscardOrMap && ( turn.Row != -1 || turn.TargetUserID != -1) && turn.Card.Action != BoardAction.Map;
                 var txt = shouldIgnore ? "(ignore)": "";
                 TraceExt.WriteLine( $"AI Turn {txt} {turn.BoardCard} ({turn.Column}, {turn.Row}): {mark}");
 
