@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Saboteur.Logic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -15,12 +16,12 @@ namespace Saboteur.UI
             InitializeComponent();
             DeckBtn.Source = Images.GetResource("saboteur-deck");
             // Placeholder 1-unit tracks. SetCellScale replaces them with the scaled image size.
-            for (int i = 0; i < 13; ++i)
+            for (int i = 0; i < Board.ColumnsCount; ++i)
                 TableGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Absolute) });
-            for (int i = 0; i < 13; ++i)
+            for (int i = 0; i < Board.RowsCount; ++i)
                 TableGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Absolute) });
-            for (int i = 0; i < 13; ++i)
-                for (int j = 0; j < 13; ++j)
+            for (int i = 0; i < Board.ColumnsCount; ++i)
+                for (int j = 0; j < Board.RowsCount; ++j)
                 {
                     // i is the column and j the row, so 13×13 gives 169 cells.
                     Cell cell = new Cell(i,j)
