@@ -80,9 +80,9 @@ namespace Saboteur.UI
 			// Fits a 9x9 cell area into what is left after the side hand columns and the top and
 			// bottom rows; the smaller of the two ratios wins, but the scale never drops below
 			// 0.75, so a small page can overflow.
-			double heightScale = (Width - 2 * (BoardGames.UI.Images.Width + handViewHorizontalMargin)) / (9 * BoardGames.UI.Images.Width);
-			double widthScale = (Height - 2 * BoardGames.UI.Images.Height) / (9 * BoardGames.UI.Images.Height);
-			table.SetCellScale(Math.Max(0.75, Math.Min(heightScale, widthScale)));
+			double widthScale = (Width - 2 * (BoardGames.UI.Images.Width + handViewHorizontalMargin)) / (9 * BoardGames.UI.Images.Width);
+			double heightScale = (Height - 2 * BoardGames.UI.Images.Height) / (9 * BoardGames.UI.Images.Height);
+			table.SetCellScale(Math.Max(0.75, Math.Min(widthScale, heightScale)));
 			return table;
 		}
 
