@@ -41,9 +41,9 @@ namespace Saboteur.Logic
                 var rows = new List< int>();
                 rows.AddRange( players[ id].PossibleFinishRows);
 
-                var ip = new Player( players[id].Role, players[id].Instruments, rows);
+                var player = new Player( players[id].Role, players[id].Instruments, rows);
 
-                newAi.players.Add( id, ip);
+                newAi.players.Add( id, player);
             }
 
             return newAi;
@@ -53,7 +53,7 @@ namespace Saboteur.Logic
         {
             var result = new List<int>();
 
-            for ( int row = 0; row < 13; ++row)
+            for ( int row = 0; row < Board.RowsCount; ++row)
             {
                 if (board.GetCell( Logic.FinishColumn, row)?.GetCardSuit() == CardSuit.Finish)
                     result.Add( row);
@@ -84,8 +84,8 @@ namespace Saboteur.Logic
 
         public void RemovePossibleFinishRow( int row)
         {
-            foreach (var ip in players.Values)
-                ip.PossibleFinishRows.Remove( row);
+            foreach (var player in players.Values)
+                player.PossibleFinishRows.Remove( row);
         }
 
         public bool CanMakeTurn( Turn turn)
@@ -173,10 +173,10 @@ namespace Saboteur.Logic
                         switch (cell.PathItem)
                         {
                             case BoardPathItem.Gold:
-                                var ip = players[turn.UserID];
+                                var player = players[turn.UserID];
                                 // A map that shows gold fixes this player's guess to that row
                                 // only.
-                                ip.PossibleFinishRows = new List< int>() {turn.Row};
+                                player.PossibleFinishRows = new List< int>() {turn.Row};
                                 break;
 
                             case BoardPathItem.Rocks:
@@ -257,7 +257,7 @@ namespace Saboteur.Logic
             var markBefore = getMark( userId);
             // A saboteur whose mark is above 450 (roughly 4.5 steps from the gold) skips board and
             // tool moves and only discards or plays maps.
-            var shouldIgnoreMaps = role == Role.Saboteur && markBefore > 450;
+            var shouldOnlyDiscardOrMap = role == Role.Saboteur && markBefore > 450;
 
             foreach (var turn in turns)
             {
@@ -269,7 +269,7 @@ namespace Saboteur.Logic
 
                 var mark = ai.getMark(userId) + getTurnMarkAddition( role, turn);
 
-                var shouldIgnore = shouldIgnoreMaps && ( turn.Row != -1 || turn.TargetUserID != -1) && turn.Card.Action != BoardAction.Map;
+                var shouldIgnore = shouldOnlyDiscardOrMap && ( turn.Row != -1 || turn.TargetUserID != -1) && turn.Card.Action != BoardAction.Map;
                 var txt = shouldIgnore ? "(ignore)": "";
                 TraceExt.WriteLine( $"AI Turn {txt} {turn.BoardCard} ({turn.Column}, {turn.Row}): {mark}");
 
@@ -374,8 +374,8 @@ namespace Saboteur.Logic
                 return;
 
             // Place a card on any not used position.
-            for (int startColumn = 0; startColumn < 13; ++startColumn)
-                for (int startRow = 0; startRow < 13; ++startRow)
+            for (int startColumn = 0; startColumn < Board.ColumnsCount; ++startColumn)
+                for (int startRow = 0; startRow < Board.RowsCount; ++startRow)
                 {
                     {
                         var turn = new Turn(userId, card, startColumn, startRow, false);
