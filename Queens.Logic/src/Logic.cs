@@ -68,7 +68,7 @@ namespace Queens.Logic
 		}
 
 		// Generates all non-empty combinations of the cards
-		private static List<List<CardValue>> getAllPermutations( IEnumerable<CardValue> src )
+		private static List<List<CardValue>> getAllCombinations( IEnumerable<CardValue> src )
 		{
 			int length = src.Count();
 			var result = new List<List<CardValue>>();
@@ -90,7 +90,7 @@ namespace Queens.Logic
 		private Turn? findNumberTurn()
 		{
 			foreach(var comb
-				in getAllPermutations( CurrentHand.Where( item => Deck.CardSuits[item] == CardSuit.Number ) )
+				in getAllCombinations( CurrentHand.Where( item => Deck.CardSuits[item] == CardSuit.Number ) )
 				.OrderByDescending( item => item.Count ))
 			{
 				if(Turn.CanMakeTurn( comb ))
