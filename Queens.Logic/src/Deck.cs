@@ -126,12 +126,11 @@ namespace Queens.Logic
 		public override IEnumerable<IHand> NewHands( int handCount, int cardsCount )
 		{
 			var hands = new List<Hand>();
-			var cards = base.NewHands( handCount, cardsCount );
-			foreach(var baseHand in cards)
+			var baseHands = base.NewHands( handCount, cardsCount );
+			foreach(var baseHand in baseHands)
 			{
 				var hand = new Hand();
-				var cHand = (Hand<CardValue>)baseHand;
-				hand.AddCards( cHand );
+				hand.AddCards( (Hand<CardValue>)baseHand );
 				hands.Add( hand );
 			}
 			return hands;
