@@ -76,10 +76,10 @@ namespace Queens.Logic
 
 		public override IEnumerable<string> ToStringList()
 		{
-			var item = Cards.Select( card => card.ToString() ).ToList();
-			item.Add( Index.ToString() );
-			item.Add( HandID.ToString() );
-			return item;
+			var result = Cards.Select( card => card.ToString() ).ToList();
+			result.Add( Index.ToString() );
+			result.Add( HandID.ToString() );
+			return result;
 		}
 
 		public override IEnumerable<string> GetCards()
