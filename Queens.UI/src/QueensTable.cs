@@ -211,7 +211,7 @@ namespace Queens.UI
 				result.AddRange(right.Select(item => item.ToString()));
 				return result;
 			}
-			else return ((BoardGames.ITurn)turn).GetCards();
+			else return turn.GetCards();
 		}
 
 		private void setLastTurn(Turn turn)
