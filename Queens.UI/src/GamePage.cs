@@ -232,14 +232,15 @@ namespace Queens.UI
 
 
         /// <summary>
-        /// Returns 0 unless exactly one card is selected, so 0 stands for "no usable selection".
+        /// Returns CardValue.Null unless exactly one card is selected, so Null stands for "no usable
+        /// selection".
         /// </summary>
         private CardValue getSingleSelectedCard()
         {
             var cards = getSelectedCards();
 
             if (cards == null || cards.Count() != 1)
-                return 0;
+                return CardValue.Null;
 
             return cards.First();
         }
@@ -249,8 +250,8 @@ namespace Queens.UI
         {
             var cards = getSelectedCards();
 
-            // A first value of 0, or no selection at all, means there is nothing to play.
-            if (cards.FirstOrDefault() == 0)
+            // A first value of Null, or no selection at all, means there is nothing to play.
+            if (cards.FirstOrDefault() == CardValue.Null)
                 return;
 
             var turn = new Turn(Logic.CurrentHandID , cards);
@@ -298,7 +299,7 @@ namespace Queens.UI
             {
                 var card = getSingleSelectedCard();
 
-                if (card != 0 && Deck.CardSuits[card] == CardSuit.King)
+                if (card != CardValue.Null && Deck.CardSuits[card] == CardSuit.King)
                 {
                     tryMakeTurn(new Turn(Logic.CurrentHandID , card , pos , -1));
                 }
@@ -319,7 +320,7 @@ namespace Queens.UI
             // is one, otherwise fleeing. A rose queen or take-a-chance pick is made on the table.
             if (view.ID == Logic.CurrentHandID && Logic.IsLastTurnPartial && Logic.LastTurn.IsAttack)
             {
-                if (card == 0)
+                if (card == CardValue.Null)
                 {
                     tryMakeTurn(Logic.GetFleeTurn());
                 }
@@ -332,7 +333,7 @@ namespace Queens.UI
             {
                 // In every other case only a knight or potion may target a queen, in any hand,
                 // including the player's own.
-                if (card != 0 && (Deck.CardSuits[card] == CardSuit.Knight || Deck.CardSuits[card] == CardSuit.SleepingPotion))
+                if (card != CardValue.Null && (Deck.CardSuits[card] == CardSuit.Knight || Deck.CardSuits[card] == CardSuit.SleepingPotion))
                 {
                     tryMakeTurn(new Turn(Logic.CurrentHandID , card , pos , view.ID));
                 }
