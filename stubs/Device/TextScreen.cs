@@ -159,6 +159,12 @@ namespace TextDevice
 			return null;
 		}
 
+		/// <summary>The item of that exact text, else the first that starts with it, case aside; null if none.</summary>
+		static string findItem(IList<string> items, string text)
+		{
+			return items.Contains(text) ? text : items.FirstOrDefault(item => item.StartsWith(text, StringComparison.OrdinalIgnoreCase));
+		}
+
 		/// <summary>Carries out a command; returns a message for the user, or null.</summary>
 		public string Execute(string command)
 		{
@@ -192,8 +198,12 @@ namespace TextDevice
 					if (phone.Sheets.Count == 0)
 						return "no action sheet";
 					var sheet = phone.Sheets[0];
+					var text = string.Join(" ", parts.Skip(1));
+					var choice = findItem(sheet.Buttons.Append(sheet.Cancel).Where(button => button != null).ToList(), text);
+					if (choice == null)
+						return $"no item '{text}'";
 					phone.Sheets.RemoveAt(0);
-					sheet.SetResult(string.Join(" ", parts.Skip(1)));
+					sheet.SetResult(choice);
 					return null;
 			}
 			if (parts.Length < 2 || !int.TryParse(parts[1], out var n) || n < 1 || n > shownNumbers.Count)
@@ -220,12 +230,10 @@ namespace TextDevice
 					entry.SendCompleted();
 					return null;
 				case "pick" when element is Picker picker:
-					var index = picker.Items.IndexOf(argument);
-					if (index < 0)
-						index = picker.Items.ToList().FindIndex(item => item.StartsWith(argument, StringComparison.OrdinalIgnoreCase));
-					if (index < 0)
+					var item = findItem(picker.Items, argument);
+					if (item == null)
 						return $"no item '{argument}'";
-					picker.SelectedIndex = index;
+					picker.SelectedIndex = picker.Items.IndexOf(item);
 					return null;
 			}
 			return $"{parts[0]} does not apply to [{n}]; " + Help;
